@@ -1,0 +1,14 @@
+using System;
+using System.Xml.Linq;
+
+namespace CYVANO.Converter.Convertation.Default
+{
+    /// <summary>
+    /// Pairs a local element name with its XML namespace.
+    /// </summary>
+    class XmlName
+    {
+        public string Name { get; set; }
+        public XNamespace Ns { get; set; }
+    }
+}

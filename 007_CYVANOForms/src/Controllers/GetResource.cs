@@ -1,0 +1,18 @@
+using System.IO;
+
+namespace CYVANO.Forms.Controllers
+{
+    public static class GetResource
+    {
+        public static string GetResourceString(string resourceName)
+        {
+            var s = SelfHostRunner.ExecAssembly
+                .GetManifestResourceStream(resourceName);
+
+            var sr = new StreamReader(s);
+            var content = sr.ReadToEnd();
+            return content;
+        }
+
+    }
+}

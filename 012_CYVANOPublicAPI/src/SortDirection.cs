@@ -1,0 +1,14 @@
+namespace CYVANO.PublicAPI
+{
+    /// <summary>
+    /// Направление сортировки.
+    /// </summary>
+    internal enum SortDirection
+    {
+        /// <summary>По возрастанию.</summary>
+        Asc,
+
+        /// <summary>По убыванию.</summary>
+        Desc
+    }
+}
