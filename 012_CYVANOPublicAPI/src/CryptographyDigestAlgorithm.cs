@@ -17,5 +17,9 @@ namespace CYVANO.PublicAPI
         /// <summary>ГОСТ 34.11.</summary>
         [EnumMember(Value = "GOST_3411")]
         GOST_3411,
+
+        /// <summary>ГОСТ Р 34.11-2012, 512 бит.</summary>
+        [EnumMember(Value = "GOST_3411_2012_512")]
+        GostR34112012_512,
     }
 }

@@ -145,7 +145,7 @@ namespace CYVANO.PublicAPI
         internal static async Task<FileContent> FromHttpResponseAsync(HttpResponseMessage responseMessage)
         {
             var filename = responseMessage.Content.Headers.ContentDisposition != null
-                ? responseMessage.Content.Headers.ContentDisposition.FileName
+                ? responseMessage.Content.Headers.ContentDisposition.FileName?.Trim('"')
                 : string.Empty;
             var contentType = responseMessage.Content.Headers.ContentType != null
                 ? responseMessage.Content.Headers.ContentType.MediaType

@@ -11,12 +11,8 @@ namespace CYVANO.PublicAPI
   [DataContract(Namespace = "", Name = "outMessage")]
   public sealed class OutgoingMessage
   {
-    /// <summary>
-    /// Marked with the MessageType sort key, the same as the MessageType property, so Id has no
-    /// sort expression of its own.
-    /// </summary>
     [DataMember(Name = "id")]
-    [SortBy(OutgoingMessageSortBy.MessageType)]
+    [SortBy(OutgoingMessageSortBy.Id)]
     public string Id { get; set; }
 
     [DataMember(Name = "revision")]

@@ -120,7 +120,7 @@ namespace CYVANO.PublicAPI.Adapter
         {
             try
             {
-                var m = await _connection.IncomingMessages.GetMessageAsync(repositoryId, revision: null, cancellationToken: _cancellationToken);
+                var m = await _connection.IncomingMessages.GetMessageAsync(repositoryId, sinceRevision: null, cancellationToken: _cancellationToken);
                 return m;
             }
             catch (Exception ex) 
@@ -134,9 +134,8 @@ namespace CYVANO.PublicAPI.Adapter
         {
             try
             {
-                // Reads backward from the given revision (forward: false); rev and chunckSize are
-                // passed through unchanged, null included.
-                var m = await _connection.IncomingMessages.Stream.GetChunkAsync(fromRevision: rev, size: chunckSize, forward: false, cancellationToken: _cancellationToken);
+                // rev and chunckSize are passed through unchanged, null included; a 304 gives null.
+                var m = await _connection.IncomingMessages.Stream.GetChunkAsync(sinceRevision: rev, chunkSize: chunckSize, throwIfNotModified: false, cancellationToken: _cancellationToken);
                 return m;
             }
             catch (Exception ex)
@@ -168,7 +167,7 @@ namespace CYVANO.PublicAPI.Adapter
         {
             try
             {
-                var m = await _connection.OutgoingMessages.Stream.GetChunkAsync(fromRevision: rev, size: chunckSize, forward: false, cancellationToken: _cancellationToken);
+                var m = await _connection.OutgoingMessages.Stream.GetChunkAsync(sinceRevision: rev, chunkSize: chunckSize, throwIfNotModified: false, cancellationToken: _cancellationToken);
                 return m;
             }
             catch (NotModifiedException notModifiedException)
@@ -187,7 +186,7 @@ namespace CYVANO.PublicAPI.Adapter
         {
             try
             {
-                var m = await _connection.OutgoingMessages.GetMessageAsync(repositoryId, revision: null, cancellationToken: _cancellationToken);
+                var m = await _connection.OutgoingMessages.GetMessageAsync(repositoryId, sinceRevision: null, cancellationToken: _cancellationToken);
                 return m;
             }
             catch (Exception ex)

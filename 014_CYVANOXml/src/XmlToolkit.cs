@@ -96,10 +96,10 @@ namespace CYVANO.Xml
         public static readonly XmlNamespaceManager NamespaceManager;
 
         /// <summary>
-        /// Throws KeyNotFoundException for a namespace or prefix not registered in the static
-        /// constructor.
+        /// Gives null for a namespace not registered in the static constructor; the prefix lookup
+        /// below throws KeyNotFoundException for an unregistered prefix.
         /// </summary>
-        public static string GetPrefixForNamespace(string ns) => _ns2Prefix[ns];
+        public static string GetPrefixForNamespace(string ns) => _ns2Prefix.TryGetValue(ns, out var prefix) ? prefix : null;
 
         public static string GetNamespaceUriForPrefix(string prefix) => _prefix2Ns[prefix];
 
@@ -123,7 +123,7 @@ namespace CYVANO.Xml
         /// matches, the match is not an element, or the path is invalid or uses an unregistered
         /// prefix, since all exceptions are swallowed.
         /// </summary>
-        public static XElement SelectElement(XDocument doc, string xpath)
+        public static XElement SelectElement(this XDocument doc, string xpath)
         {
             try
             {

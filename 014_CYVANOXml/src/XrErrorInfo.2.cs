@@ -1,6 +1,5 @@
 namespace CYVANO.Xml
 {
-    using CodeGen;
 
     public sealed partial class XrErrorInfo
     {

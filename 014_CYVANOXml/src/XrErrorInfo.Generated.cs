@@ -1,6 +1,5 @@
 namespace CYVANO.Xml
 {
-    using CodeGen;
     using CYVANO.Xml.Documents;
 
     public sealed partial class XrErrorInfo

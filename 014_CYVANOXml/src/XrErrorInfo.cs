@@ -3,7 +3,6 @@ using System.Linq;
 
 namespace CYVANO.Xml
 {
-    using CodeGen;
     using CYVANO.Xml.Documents;
 
     public sealed partial class XrErrorInfo

@@ -47,6 +47,9 @@ namespace CYVANO.PublicAPI.Implementation
                 case CryptographyDigestAlgorithm.GOST_3411:
                     _digestHashAlgorithm = new Gost3411HashAlgorithm();
                     break;
+                case CryptographyDigestAlgorithm.GostR34112012_512:
+                    _digestHashAlgorithm = new Gost3411_2012_512HashAlgorithm();
+                    break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(digestAlgorithm), digestAlgorithm, null);
             }

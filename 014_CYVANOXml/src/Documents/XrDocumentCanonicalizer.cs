@@ -93,6 +93,8 @@ namespace CYVANO.Xml.Documents
 
                     break;
                 case XrDocumentCanonicalizerAlgorithm.RR:
+                case XrDocumentCanonicalizerAlgorithm.Gost3410:
+                case XrDocumentCanonicalizerAlgorithm.GostR34102012:
                     var stage1Document = CanonicalizeXmlDocument(xmlDocument);
 
                     using (var bytes = new MemoryStream())

@@ -8,8 +8,6 @@ using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Xml.XPath;
 using CYVANO.Xml.Extensions;
-using CYVANO.Xml.Factories;
-using CYVANO.Xml.Factories.Party;
 using CYVANO.Xml.Matching;
 
 namespace CYVANO.Xml.Documents
@@ -61,6 +59,8 @@ namespace CYVANO.Xml.Documents
 
 		public XrElement(XName name, string value) : this(new XElement(name, value)) { }
 
+		public XrElement(XName name) : this(new XElement(name)) { }
+
 		protected XrElement(XrElement element) : this(element.XElement, element.owner) { }
 
 		#endregion
@@ -82,7 +82,7 @@ namespace CYVANO.Xml.Documents
 
 		public string LocalName { get { return XElement.Name.LocalName; } }
 
-		public string Name { get { return $"{XmlToolkit.GetPrefixForNamespace(XElement.Name.NamespaceName)}:{LocalName}"; } }
+		public string Name { get { return XElement.NameWithNsPrefix(); } }
 
 		/// <summary>
 		/// Reads or updates "as-is" Element value from doucment tree

@@ -106,9 +106,6 @@ namespace CYVANO.Xml.Documents.BasicElements
                 if (el != null)
                 {
                     privateField = new XrTimestamp(el);
-                    // The entry found is appended again as the last child. That can move it to the
-                    // end of the tree on its first read.
-                    AddChildLast(privateField);
                 }
             }
             return privateField;

@@ -1,5 +1,5 @@
+using static CYVANO.Xml.Documents.XrElement;
 using CYVANO.Xml.Matching;
-using CYVANO.Xml.Toolkit;
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;

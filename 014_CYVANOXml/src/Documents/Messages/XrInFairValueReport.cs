@@ -1,7 +1,7 @@
+using static CYVANO.Xml.Documents.XrElement;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Linq;
-using CYVANO.Xml.Toolkit;
 
 namespace CYVANO.Xml.Documents.Messages
 {
@@ -42,6 +42,8 @@ namespace CYVANO.Xml.Documents.Messages
         }
 
         public override XrMessageType MessageType => XrMessageType.FairValueReport;
+
+        public override void Accept(IXrMessageProcessor visitor) => visitor.Handle(this);
 
         public XrElement FairValueReport
         {

@@ -1,6 +1,6 @@
+using static CYVANO.Xml.Documents.XrElement;
 using System;
 using System.Collections.Generic;
-using CYVANO.Xml.Toolkit;
 
 namespace CYVANO.Xml.Documents.Messages
 {

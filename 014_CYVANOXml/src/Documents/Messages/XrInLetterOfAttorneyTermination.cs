@@ -1,5 +1,5 @@
+using static CYVANO.Xml.Documents.XrElement;
 using System;
-using CYVANO.Xml.Toolkit;
 
 namespace CYVANO.Xml.Documents.Messages
 {

@@ -1,7 +1,7 @@
+using static CYVANO.Xml.Documents.XrElement;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Linq;
-using CYVANO.Xml.Toolkit;
 
 namespace CYVANO.Xml.Documents.Messages
 {

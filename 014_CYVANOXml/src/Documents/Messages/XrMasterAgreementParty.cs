@@ -66,7 +66,7 @@ namespace CYVANO.Xml.Documents.Messages
                     // The element is inserted after masterAgreementPartyReference to keep the
                     // schema order.
                     _masterAgreementIdElement = XrElement.rtsrep("masterAgreementId");
-                    AddChildAfter(_masterAgreementIdElement, "masterAgreementPartyReference");
+                    AddChildAfter(_masterAgreementIdElement, "rtsrep:masterAgreementPartyReference");
                 }
                 // A null value is stored as an empty string.
                 _masterAgreementIdElement.AsString = value ?? "";

@@ -1,8 +1,5 @@
 using System.CodeDom;
 using System.Xml.XPath;
-using CYVANO.Common;
-using CYVANO.Xml.Documents.Extensions;
-using CYVANO.Xml.Schemes;
 
 namespace CYVANO.Xml.Documents.Products
 {

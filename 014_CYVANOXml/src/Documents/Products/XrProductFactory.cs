@@ -1,5 +1,4 @@
 using CYVANO.Xml.Documents.Products.Bulk;
-using CYVANO.Xml.Toolkit;
 
 namespace CYVANO.Xml.Documents.Products
 {

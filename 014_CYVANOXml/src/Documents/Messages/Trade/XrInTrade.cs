@@ -1,5 +1,6 @@
 namespace CYVANO.Xml.Documents.Messages.Trade
 {
+  using static CYVANO.Xml.Documents.XrElement;
   using CYVANO.Xml.Documents.BasicElements;
   using CYVANO.Xml.Documents.Products;
   using CYVANO.Xml.Matching;

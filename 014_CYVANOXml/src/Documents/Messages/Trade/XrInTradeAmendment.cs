@@ -1,3 +1,4 @@
+using static CYVANO.Xml.Documents.XrElement;
 using System;
 using System.Xml.Linq;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CYVANO.Xml.Toolkit;
 
 namespace CYVANO.Xml.Documents.Products.Bulk
 {

@@ -1,4 +1,3 @@
-using CYVANO.Xml.Toolkit;
 
 namespace CYVANO.Xml.Documents.Products.Bulk
 {

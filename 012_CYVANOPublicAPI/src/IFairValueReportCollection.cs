@@ -1,0 +1,6 @@
+namespace CYVANO.PublicAPI
+{
+    public interface IFairValueReportCollection : IHistoryMessageCollection<FairValueReport>
+    {
+    }
+}
