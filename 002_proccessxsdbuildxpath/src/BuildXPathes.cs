@@ -423,6 +423,10 @@ namespace proccess_xsd_build_xpath
             {
                 attr.appinfo.Add(AppInfo.skip);
             }
+            if (element.SelectSingleNode(@"xsd:annotation/xsd:appinfo[@source='JOURNAL']", nsmanager) != null)
+            {
+                attr.appinfo.Add(AppInfo.JOURNAL);
+            }
             // The reverse test checks whether the current path contains a listed location, so
             // ancestors listed in locations match too.
             if (element.SelectSingleNode(string.Format(@"xsd:annotation/xsd:appinfo[@source='hide']/*[local-name()='locations']/*[local-name()='xpath' and contains('{0}', .)]", xpath), nsmanager) != null)

@@ -13,7 +13,8 @@ namespace proccess_xsd_build_xpath
         emir,
         lantario,
         skip,
-        local_hide
+        local_hide,
+        JOURNAL
     }
 
     public class ElementAttribute

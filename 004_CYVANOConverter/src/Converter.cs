@@ -16,7 +16,7 @@ namespace CYVANO.Converter
   /// Entry points for uploaded files. The ZIP path reports problems through Errors. The workbook
   /// path lets exceptions propagate.
   /// </summary>
-  public class Converter
+  public partial class Converter
   {
     #region Методы межсистемного обмена
     
@@ -144,20 +144,5 @@ namespace CYVANO.Converter
     }
 
     #endregion
-    
-    /// <summary>
-    ///  Конвертирует поток из UploadedFile(из PHP), содержащий любой файл, относящийся к настоящей конвертации(XLS, XLSX, QUIK_TXT, CSV)
-    /// </summary>
-    /// <param name="senderCode">Код предоставляющего, тот, который вводят на сайте</param>
-    /// <param name="wbStream">Поток, содержащий загружнный файл</param>
-    /// <param name="wbName">Имя файла</param>
-    /// <returns>Список документов, который требуется отправить в репозиторий</returns>
-    public List<XDocument> ConvertXlsStream(string senderCode, Stream wbStream, string wbName)
-    {
-      // The template is chosen from the sender code and workbook name. There is no error list
-      // here.
-      ExcelLibrary.SpreadSheet.Workbook wb = ExcelLibrary.SpreadSheet.Workbook.Load(wbStream);
-      return XmlTemplates.TemplatesFactory.SelectTemplateAndTransform(senderCode, wbName, wb);
-    }
   }
 }

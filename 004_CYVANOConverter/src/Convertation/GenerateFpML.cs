@@ -66,14 +66,21 @@ namespace CYVANO.Converter.Convertation
 
             // ItemId is the data row index, starting at 1, and it becomes the trailing number of
             // messageId and correlationId.
-            for (int i = 1; i < FileItem.RowCount; i++)
+            try
             {
-                XDocument message = GenerateMessage(i, TableName, StartColumnIndex, header, FileItem.Data[i]);
-                listMessages.Add(message);
+                for (int i = 1; i < FileItem.RowCount; i++)
+                {
+                    XDocument message = GenerateMessage(i, TableName, StartColumnIndex, header, FileItem.Data[i]);
+                    listMessages.Add(message);
+                }
+            }
+            catch (Exception ex)
+            {
+                // A failure in any row (bad header, unknown product) is returned as the error.
+                error = ex.Message;
+                return listMessages;
             }
 
-            // The error is always empty on return, and a failure in any row surfaces as an
-            // exception that discards all rows.
             error = String.Empty;
             return listMessages;
         }

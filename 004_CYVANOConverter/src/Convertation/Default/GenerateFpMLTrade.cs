@@ -24,9 +24,9 @@ namespace CYVANO.Converter.Convertation.Default
         protected string effectiveDate = string.Empty;
 
         /// <summary>
-        /// Counts the productId elements built by this instance. The first gets scheme
-        /// DerivativeCode, the second ConnectedCode and the third UnderlyingAsset; later ones get
-        /// no scheme attribute.
+        /// Counts the productId elements built for the current message (reset for every row). The
+        /// first gets scheme DerivativeCode, the second ConnectedCode and the third
+        /// UnderlyingAsset; later ones get no scheme attribute.
         /// </summary>
         private int productIdCounter = 1;
 
@@ -57,6 +57,7 @@ namespace CYVANO.Converter.Convertation.Default
             // reads the amendment columns.
             agreementDate = string.Empty;
             effectiveDate = string.Empty;
+            productIdCounter = 1;
 
             XDocument document = new XDocument();
 
@@ -111,6 +112,11 @@ namespace CYVANO.Converter.Convertation.Default
             document.Add(nonpublicExecutionReport);
 
             return document;
+        }
+
+        protected override XDocument GenerateMessage(int ItemId, string TableName, ITrade tradeInfo)
+        {
+            throw new NotSupportedException();
         }
 
         /// <summary>

@@ -1,5 +1,3 @@
-using CYVANO.Converter.Convertation.Tables;
-using CYVANO.Converter.Exceptions;
 using CYVANO.Converter.Helpers;
 using System;
 using System.Xml.Linq;

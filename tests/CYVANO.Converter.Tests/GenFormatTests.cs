@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using CYVANO.Converter.GenFormat;
+using Xunit;
+
+namespace CYVANO.Converter.Tests
+{
+    // BuildXPathes keeps its state in static fields, so the tests that walk a schema share one class.
+    public class GenFormatTests
+    {
+        static string TempDir()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "genformat-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void ShippedSchemaGivesTheEmbeddedDescriptionsAndHtmlPages()
+        {
+            var dir = TempDir();
+            var schema = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FullSchema.xml");
+
+            typeof(CreateFormat).Assembly.EntryPoint.Invoke(null, new object[] { new[] { schema, "fxSwap,repo", dir } });
+
+            foreach (var product in new[] { "fxSwap", "repo" })
+            {
+                using (var shipped = new StreamReader(typeof(Converter).Assembly.GetManifestResourceStream("CYVANO.Converter.Xml." + product + ".xml")))
+                    Assert.Equal(shipped.ReadToEnd(), File.ReadAllText(Path.Combine(dir, "Xml", product + ".xml")));
+                Assert.True(File.Exists(Path.Combine(dir, "Html", product + ".html")));
+            }
+            Assert.Contains("Код продукта @ 1", File.ReadAllText(Path.Combine(dir, "Html", "fxSwap.html")));
+        }
+
+        [Fact]
+        public void OptionalLeafGetsAColumnIdOnlyWhenMarkedJournal()
+        {
+            var dir = TempDir();
+            var schema = Path.Combine(dir, "t.xml");
+            File.WriteAllText(schema, @"<s xmlns:xsd='http://www.w3.org/2001/XMLSchema'>
+<xsd:schema targetNamespace='http://www.fpml.org/FpML-5/recordkeeping'>
+  <xsd:element name='t' type='T'/>
+  <xsd:complexType name='T'><xsd:sequence>
+    <xsd:element name='journal' type='xsd:string' minOccurs='0'><xsd:annotation><xsd:appinfo source='JOURNAL'/></xsd:annotation></xsd:element>
+    <xsd:element name='optional' type='xsd:string' minOccurs='0'/>
+    <xsd:element name='required' type='xsd:string'/>
+  </xsd:sequence></xsd:complexType>
+</xsd:schema></s>");
+
+            CreateFormat.Create(schema, new List<string> { "t" }, dir);
+
+            List<XPathInformationItem> items;
+            using (var f = File.OpenRead(Path.Combine(dir, "Xml", "t.xml")))
+                items = (List<XPathInformationItem>)new XmlSerializer(typeof(List<XPathInformationItem>)).Deserialize(f);
+            var ids = items.Where(i => i.xmlPathLen == 2).ToDictionary(i => i.elementName, i => i.id);
+            Assert.Equal(new Dictionary<string, int> { { "journal", 1 }, { "optional", -1 }, { "required", 2 } }, ids);
+        }
+    }
+}
