@@ -1,0 +1,52 @@
+using RepositoryHtmlPrintForm;
+using Xunit;
+
+namespace RepositoryHtmlPrintForm.Tests
+{
+    public class GenerateHtmlTests
+    {
+        // A swap trade as the repository receives it: signed envelope, message, trade header, product.
+        const string Trade =
+            "<rtsrep:signedDocument xmlns:rtsrep='http://www.fpml.ru/repository' xmlns='http://www.fpml.org/FpML-5/recordkeeping'>" +
+            "<rtsrep:document><nonpublicExecutionReport>" +
+            "<header><messageId messageIdScheme='UserMessageId'>MSG-1</messageId></header>" +
+            "<isCorrection>false</isCorrection>" +
+            "<trade><tradeHeader><partyTradeIdentifier><tradeId tradeIdScheme='TradeRefNbr'>T-42</tradeId></partyTradeIdentifier></tradeHeader>" +
+            "<swap><notional>1000000</notional></swap></trade>" +
+            "</nonpublicExecutionReport></rtsrep:document></rtsrep:signedDocument>";
+
+        static string Print(string xml)
+        {
+            GenerateHtml.XsltFolderPath = "RepositoryHtmlPrintForm.xslt.";
+            return GenerateHtml.Html(xml);
+        }
+
+        [Fact]
+        public void TradeIsPrintedWithItsHeaderAndEveryValue()
+        {
+            string html = Print(Trade);
+
+            Assert.Contains("<div class=\"pageheader\">nonpublicExecutionReport MSG-1</div>", html);
+            Assert.Contains("tradeId [tradeIdScheme: TradeRefNbr]</span><span class=\"input\">T-42</span>", html);
+            Assert.Contains("<span class=\"input\">1000000</span>", html);
+        }
+
+        [Fact]
+        public void AcknowledgementPrintsItselfAndTheWrappedTradeThroughTheTradeForm()
+        {
+            string ack =
+                "<rtsrep:signedDocument xmlns:rtsrep='http://www.fpml.ru/repository' xmlns='http://www.fpml.org/FpML-5/recordkeeping'>" +
+                "<rtsrep:document><nonpublicExecutionReportAcknowledgement>" +
+                "<header><messageId messageIdScheme='RepositoryMessageId'>ACK-7</messageId><sentBy>RTSREP</sentBy></header>" +
+                "<originalMessage>" + Trade + "</originalMessage>" +
+                "</nonpublicExecutionReportAcknowledgement></rtsrep:document></rtsrep:signedDocument>";
+
+            string html = Print(ack);
+
+            Assert.Contains("<div class=\"pageheader\">nonpublicExecutionReportAcknowledgement ACK-7</div>", html);
+            Assert.Contains("sentBy</span><span class=\"input\">RTSREP</span>", html);
+            // Rows with attributes come only from the trade's form merged into the reply's one.
+            Assert.Contains("tradeId [tradeIdScheme: TradeRefNbr]</span><span class=\"input\">T-42</span>", html);
+        }
+    }
+}
