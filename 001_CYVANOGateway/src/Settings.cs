@@ -43,9 +43,9 @@ namespace CYVANO.Gateway
             if (dt == DateTime.MinValue || size >= 3500000000L)
                 dt = DateTime.Now;
 
-            MessagesDbConnectionString = string.Format("Data Source=db\\MessagesDb_{0}.sdf;Persist Security Info=False;", dt.ToString("yyyyMMdd"));
+            MessagesDbConnectionString = string.Format("Data Source=db{1}MessagesDb_{0}.sdf;", dt.ToString("yyyyMMdd"), Path.DirectorySeparatorChar);
         }
         
-        public static string ConfigDbConnectionString { get; } = "Data Source=db\\ConfigDb.sdf;Persist Security Info=False;";
+        public static string ConfigDbConnectionString { get; } = "Data Source=db" + Path.DirectorySeparatorChar + "ConfigDb.sdf;";
     }
 }

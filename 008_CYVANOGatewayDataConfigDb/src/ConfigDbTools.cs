@@ -1,3 +1,4 @@
+using System;
 using System.Data.SqlClient;
 using System.Reflection;
 using FluentMigrator;
@@ -5,9 +6,9 @@ using FluentMigrator.Runner;
 using FluentMigrator.Runner.Announcers;
 using FluentMigrator.Runner.Initialization;
 using FluentMigrator.Runner.Processors;
-using FluentMigrator.Runner.Processors.SqlServer;
+using Microsoft.Extensions.DependencyInjection;
 using LinqToDB.DataProvider;
-using LinqToDB.DataProvider.SqlCe;
+using LinqToDB.DataProvider.SQLite;
 using CYVANO.Gateway.Data.Interfaces;
 
 namespace CYVANO.Gateway.Data.ConfigDb
@@ -58,33 +59,19 @@ namespace CYVANO.Gateway.Data.ConfigDb
         {
             // ShowSql sends each executed statement to the log through the announcer.
             var announcer = new NLogAnnouncer {ShowSql = true};
-            var runnerContext = new RunnerContext(announcer)
-            {
-                ApplicationContext = CreateApplicationContext(_connectionString)
-            };
 
             // Migrations are found by scanning the assembly that holds ConfigDb, so a new
             // migration class must live there to be picked up.
             var asm = typeof(ConfigDb).Assembly;
 
-            // PreviewOnly false makes the statements run for real; Timeout is the per-command
-            // limit of 60.
-            var processorOptions = new ProcessorOptions { PreviewOnly = false, Timeout = 60 };
-            var factory = CreateMigrationProcessorFactory();
-
-            // The processor holds the database connection and is disposed once MigrateUp returns
+            // The statements run for real; Timeout is the per-command limit of 60 seconds.
+            // The runner holds the database connection and is disposed once MigrateUp returns
             // or throws.
-            using (var processor = factory.Create(_connectionString, announcer, processorOptions))
+            using (var services = MigrationServices.Create(_connectionString, asm, announcer, TimeSpan.FromSeconds(60)))
             {
-                var runner = new MigrationRunner(asm, runnerContext, processor);
+                var runner = services.GetRequiredService<IMigrationRunner>();
                 runner.MigrateUp();
             }
-        }
-
-        public static IMigrationProcessorFactory GetMigrationProcessorFactory()
-        {
-            //SqlServerCe support
-            return new SqlServerCeProcessorFactory();
         }
 
         /// <summary>
@@ -99,16 +86,9 @@ namespace CYVANO.Gateway.Data.ConfigDb
             };
         }
 
-
-        private IMigrationProcessorFactory CreateMigrationProcessorFactory()
-        {
-            //SqlServerCe support
-            return GetMigrationProcessorFactory();
-        }
-
         private IDataProvider CreateDataProvider()
         {
-            return SqlCeTools.GetDataProvider();
+            return SQLiteTools.GetDataProvider(SQLiteProvider.Microsoft);
         }
 
     }

@@ -5,6 +5,7 @@ using FluentMigrator.Runner;
 using FluentMigrator.Runner.Announcers;
 using FluentMigrator.Runner.Initialization;
 using FluentMigrator.Runner.Processors;
+using Microsoft.Extensions.DependencyInjection;
 using CYVANO.Gateway.Data.ConfigDb;
 using CYVANO.Gateway.Data.MessagesDb;
 
@@ -27,15 +28,13 @@ namespace CYVANO.Gateway.Data.Manage
         {
             // ShowSql makes every executed statement appear in the NLog output, not just migration
             // names.
-            Announcer announcer = new NLogAnnouncer
+            var announcer = new NLogAnnouncer
             {
                 ShowSql = true,
                 ShowElapsedTime = true
             };
 
             Assembly migrationAssembly = null;
-            RunnerContext context = null;
-            IMigrationProcessorFactory factory = null;
 
             // The database kind is chosen by a substring match on the whole connection string, and
             // ConfigDb is tested first, so a string containing both names gets the config
@@ -43,36 +42,21 @@ namespace CYVANO.Gateway.Data.Manage
             if (ConnectionString.Contains("ConfigDb"))
             {
                 migrationAssembly = typeof(ConfigDb.ConfigDb).Assembly;
-                factory = ConfigDbTools.GetMigrationProcessorFactory();
-                context = new RunnerContext(announcer)
-                {
-                    ApplicationContext = ConfigDbTools.CreateApplicationContext(ConnectionString)
-                };
             }
             else if (ConnectionString.Contains("MessagesDb"))
             {
                 migrationAssembly = typeof(MessagesDb.MessagesDb).Assembly;
-                factory = MessagesDbTools.GetMigrationProcessorFactory();
-                context = new RunnerContext(announcer)
-                {
-                    ApplicationContext = MessagesDbTools.CreateApplicationContext(ConnectionString)
-                };
             }
             else
             {
                 throw new Exception($"ConnectionString {ConnectionString} does not define.");
             }
 
-            ProcessorOptions options = new ProcessorOptions
+            // Commands time out after 60 seconds. The runner and its processor are disposed once
+            // ExecuteImplement returns, so the runner must not be kept or used after that call.
+            using (var services = MigrationServices.Create(ConnectionString, migrationAssembly, announcer, TimeSpan.FromSeconds(60)))
             {
-                Timeout = 60
-            }; // 60 seconds
-
-            // The processor is disposed once ExecuteImplement returns, so the runner must not be
-            // kept or used after that call.
-            using (IMigrationProcessor processor = factory.Create(ConnectionString, announcer, options))
-            {
-                MigrationRunner runner = new MigrationRunner(migrationAssembly, context, processor);
+                MigrationRunner runner = (MigrationRunner)services.GetRequiredService<IMigrationRunner>();
                 ExecuteImplement(runner);
             }
         }

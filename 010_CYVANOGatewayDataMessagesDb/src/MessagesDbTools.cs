@@ -1,17 +1,19 @@
+using System;
 using FluentMigrator;
+using FluentMigrator.Runner;
 using FluentMigrator.Runner.Announcers;
 using FluentMigrator.Runner.Initialization;
 using FluentMigrator.Runner.Processors;
-using FluentMigrator.Runner.Processors.SqlServer;
+using Microsoft.Extensions.DependencyInjection;
 using LinqToDB.DataProvider;
-using LinqToDB.DataProvider.SqlCe;
+using LinqToDB.DataProvider.SQLite;
 // ReSharper disable MemberHidesStaticFromOuterClass
 
 namespace CYVANO.Gateway.Data.MessagesDb
 {
     /// <summary>
-    /// Hands out MessagesDb instances that share one connection string and one SQL Server Compact
-    /// data provider.
+    /// Hands out MessagesDb instances that share one connection string and one SQLite data
+    /// provider.
     /// </summary>
     public sealed class MessagesDbTools : Interfaces.IDatabaseTools<MessagesDb>
     {
@@ -41,35 +43,18 @@ namespace CYVANO.Gateway.Data.MessagesDb
         {
             // ShowSql sends every migration statement to the log.
             var announcer = new NLogAnnouncer {ShowSql = true};
-            var runnerContext = new RunnerContext(announcer)
-            {
-                ApplicationContext = CreateApplicationContext(_connectionString)
-            };
 
             var migrationAssembly = typeof(MessagesDb).Assembly;
-            // Timeout is in seconds, so each migration command gets 1 second.
-            var options = new ProcessorOptions
-            {
-                PreviewOnly = false,
-                Timeout = 1
-            };
-
-            var processFactory = CreateMigrationProcessorFactory();
-
-            // The processor owns the migration connection and is disposed once MigrateUp finishes
+            // Each migration command gets 1 second.
+            // The runner owns the migration connection and is disposed once MigrateUp finishes
             // or throws.
-            using (var processor = processFactory.Create(_connectionString, announcer, options))
+            using (var services = MigrationServices.Create(_connectionString, migrationAssembly, announcer, TimeSpan.FromSeconds(1)))
             {
-                var runner = new MigrationRunner(migrationAssembly, runnerContext, processor);
+                var runner = services.GetRequiredService<IMigrationRunner>();
                 // Applies, in version order, every migration in the MessagesDb assembly that is
                 // newer than the recorded version.
                 runner.MigrateUp();
             }
-        }
-
-        public static IMigrationProcessorFactory GetMigrationProcessorFactory()
-        {
-            return new SqlServerCeProcessorFactory();
         }
 
         /// <summary>
@@ -84,14 +69,9 @@ namespace CYVANO.Gateway.Data.MessagesDb
             };
         }
 
-        private IMigrationProcessorFactory CreateMigrationProcessorFactory()
-        {
-            return GetMigrationProcessorFactory();
-        }
-
         private IDataProvider CreateDataProvider()
         {
-            return new SqlCeDataProvider();
+            return SQLiteTools.GetDataProvider(SQLiteProvider.Microsoft);
         }
     }
 }

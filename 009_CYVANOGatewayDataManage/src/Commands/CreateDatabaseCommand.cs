@@ -1,5 +1,5 @@
 using System.Data.SqlClient;
-using System.Data.SqlServerCe;
+using Microsoft.Data.Sqlite;
 
 namespace CYVANO.Gateway.Data.Manage.Commands
 {
@@ -11,8 +11,8 @@ namespace CYVANO.Gateway.Data.Manage.Commands
         }
 
         /// <summary>
-        /// Nothing here checks for an existing file; call DbIsExist first, since the engine fails
-        /// on a file that already exists.
+        /// Opening the SQLite connection creates the file; nothing here checks for an existing
+        /// file, so call DbIsExist first.
         /// </summary>
         public void Execute()
         {
@@ -22,8 +22,8 @@ namespace CYVANO.Gateway.Data.Manage.Commands
 
             Log.Info($"Creating database {fileName}.");
 
-            SqlCeEngine engine = new SqlCeEngine(ConnectionString);
-            engine.CreateDatabase();
+            using (SqliteConnection connection = new SqliteConnection(ConnectionString))
+                connection.Open();
 
             Log.Info("Success!");
         }

@@ -1,0 +1,10 @@
+namespace CYVANO.Gateway.Data.Interfaces
+{
+    /// <summary>
+    /// Hands out new connections to one database.
+    /// </summary>
+    public interface IDatabaseTools<T>
+    {
+        T Create();
+    }
+}
