@@ -24,7 +24,6 @@ namespace CYVANO.Gateway
     using Forms;
     using Gateway.Models;
     using Interfaces;
-    using Interfaces.Helpers;
 
     public partial class ServiceWindow : MetroWindow, IServiceWindow
     {
@@ -358,7 +357,7 @@ namespace CYVANO.Gateway
                 case MessageDialogResult.Affirmative:
                     this._selfHostServer?.Stop();
                     StopService();
-                    Application.Current.Shutdown();
+                    System.Windows.Application.Current.Shutdown();
                 break;
             }
         }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using CYVANO.Gateway.Service;
-using CYVANO.Gateway.Services;
 using CYVANO.Gateway.Interfaces;
 using CYVANO.Gateway.Models;
 using System.Windows.Controls.Primitives;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CYVANO.Gateway.Interfaces;
-using CYVANO.Gateway.Service;
 using System.Windows.Controls.Primitives;
 
 namespace CYVANO.Gateway.Controls

@@ -11,7 +11,6 @@ namespace CYVANO.Gateway.Controls
 
     using CYVANO.Gateway.Interfaces;
     using CYVANO.Gateway.Models;
-    using CYVANO.Gateway.Service;
     using CYVANO.Gateway.Windows;
 
     /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Web.Http;
-using Microsoft.Practices.Unity;
+using Unity;
 using CYVANO.Gateway.Data.Interfaces;
 using CYVANO.Gateway.Data.MessagesDb;
 using Unity.WebApi;

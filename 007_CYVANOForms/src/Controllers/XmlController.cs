@@ -129,8 +129,8 @@ namespace CYVANO.Forms.Controllers
                     }
 
                     //Преобразуем в читабельный формат
-                    var xDoc = XDocument.Parse(xml);
-                    return new MessageContractExt { id = message.id, type = "draft", userId = userId, xmlString = xDoc.ToString(SaveOptions.None) };
+                    var xDoc = xml == "" ? null : XDocument.Parse(xml);
+                    return new MessageContractExt { id = message.id, type = "draft", userId = userId, xmlString = xDoc?.ToString(SaveOptions.None) ?? "" };
 
                 default:
                     return new MessageContractExt { xmlString = $"Receives type '{message.type}' does not support." };
@@ -201,7 +201,7 @@ namespace CYVANO.Forms.Controllers
                             return Request.CreateResponse(HttpStatusCode.Conflict, messageErr);
                         }
 
-                        newMessId = (long)(decimal)db.DraftMessages.InsertWithIdentity(() => new CYVANO.Gateway.Data.MessagesDb.DraftMessage
+                        newMessId = db.DraftMessages.InsertWithInt64Identity(() => new CYVANO.Gateway.Data.MessagesDb.DraftMessage
 
                         {
                             FileName = xmlDoc.XPathSelectElement("//*[local-name()='header']/*[local-name()='messageId']").Value + ".xml",
@@ -265,9 +265,11 @@ namespace CYVANO.Forms.Controllers
                     return "MasterAgreement";
 
                 case "executionStatusReport":
+                case "executionStatusReportRegistration":
                     return "ExecutionStatus";
 
                 case "fairValueReport":
+                case "fairValueReportRegistration":
                     return "FairValue";
 
                 default:
