@@ -71,7 +71,8 @@ namespace CYVANO.Gateway
         }
 
         /// <summary>
-        /// Ends the loop after the pass in progress, then closes the connection.
+        /// Ends the loop after the pass in progress, then closes the connection once no post or
+        /// read asked for meanwhile still uses it.
         /// </summary>
         public void Stop()
         {
@@ -80,10 +81,12 @@ namespace CYVANO.Gateway
                 return;
             }
 
-            System.IO.File.AppendAllText("/tmp/svc_trace.txt", "stop\n"); _cancellation.Cancel();
+            _cancellation.Cancel();
             _loop.Wait();
+            _lock.Wait();
             _adapter?.Dispose();
             _adapter = null;
+            _lock.Release();
 
             OnDispatcher(() => _serviceStatusModel.IsRunning = false);
             AddServiceMessage("Service stopped.", ServiceMessageType.Info);
@@ -121,7 +124,7 @@ namespace CYVANO.Gateway
 
                 try
                 {
-                    System.IO.File.AppendAllText("/tmp/svc_trace.txt", "pass\n"); await SendOutgoingFolderAsync().ConfigureAwait(false);
+                    await SendOutgoingFolderAsync().ConfigureAwait(false);
                     await ReadSentMessagesAsync(_serviceModel.LastReceivedRevisionOfSentMessage).ConfigureAwait(false);
                     await ReadReceivedMessagesAsync(_serviceModel.LastReceivedRevisionOfReceivedMessage).ConfigureAwait(false);
                     OnDispatcher(() => _serviceStatusModel.LastPollDateTime = DateTime.Now);
@@ -484,7 +487,6 @@ namespace CYVANO.Gateway
 
         private void AddServiceMessage(string message, ServiceMessageType type)
         {
-            System.IO.File.AppendAllText("/tmp/svc_trace.txt", DateTime.Now.ToString("HH:mm:ss.fff ") + type + " " + message + "\n");
             OnDispatcher(() => _serviceWindow.AddNewServiceMessage(message, type));
         }
 
