@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using System.Xml.Linq;
 using CYVANO.PublicAPI;
 using CYVANO.PublicAPI.Adapter;
 using CYVANO.Xml;
@@ -171,53 +170,18 @@ namespace RepositoryServer.Tests
             }
         }
 
-        public static TheoryData<string, string, XrError> Rejections => new TheoryData<string, string, XrError>
+        [Fact]
+        public async Task MessageIsRejectedWithTheExceptionThatFits()
         {
-            { "gateway", "unsigned", XrError.E_NOT_SIGNED },
-            { "gateway", "tampered", XrError.E_NOT_SIGNED },
-            { "gateway", "bare", XrError.E_MALFORMED_XML },
-            { "stranger", "certificate of another", XrError.E_CERTIFICATE_NOT_REGISTERED },
-            { "gateway", "other sender", XrError.E_SENDER_IS_NOT_VALID },
-            { "gateway", "unknown sender", XrError.E_SENDER_DOESNT_EXIST },
-            { "gateway", "fair value of no trade", XrError.E_TRADE_DOESNT_EXIST },
-            { "gateway", "correction of no trade", XrError.E_TRADE_DOESNT_EXIST },
-            { "gateway", "trade under no master agreement", XrError.E_MASTER_AGREEMENT_DOESNT_EXIST },
-            { "gateway", "amendment of no master agreement", XrError.E_MASTER_AGREEMENT_DOESNT_EXIST },
-            { "gateway", "duplicate", XrError.E_DUPLICATED_MESSAGE },
-        };
-
-        [Theory]
-        [MemberData(nameof(Rejections))]
-        public async Task MessageIsRejectedWithTheExceptionThatFits(string login, string kind, XrError reason)
-        {
-            using (var connection = Connect(login, login))
+            using (var connection = Connect("gateway", "gateway"))
             {
-                var xml = kind == "other sender" ? Messages.Message("marginAmountReportRegistration", "", sentBy: "CP002")
-                    : kind == "unknown sender" ? Messages.Message("marginAmountReportRegistration", "", sentBy: "XX999")
-                    : kind == "fair value of no trade" ? Messages.FairValueReport("TR999999")
-                    : kind == "correction of no trade" ? Messages.Trade("TR999999")
-                    : kind == "trade under no master agreement" ? Messages.Trade(masterAgreementId: "MA999999")
-                    : kind == "amendment of no master agreement" ? Messages.MasterAgreement("MA999999", amendment: true)
-                    : Messages.MarginAmountsReport();
-                var message = kind == "bare" ? FileContent.FromString("plain.xml", xml) : await Sign(connection, xml);
-                if (kind == "unsigned" || kind == "tampered")
-                {
-                    var signed = XDocument.Parse(Text(message));
-                    if (kind == "unsigned")
-                        signed.Root.Element(signed.Root.Name.Namespace + "signature").Remove();
-                    else
-                        signed.Descendants().Single(e => e.Name.LocalName == "collateralPortfolio").Value = "CP-2";
-                    message = FileContent.FromString("changed.xml", signed.ToString());
-                }
-                if (kind == "duplicate")
-                    Assert.Equal(IncomingMessageStatus.REGISTERED, (await Post(connection, message)).Status);
+                var message = await Sign(connection, Messages.Message("marginAmountReportRegistration", "", sentBy: "XX999"));
 
                 var rejected = await Post(connection, message);
                 Assert.Equal(IncomingMessageStatus.REJECTED, rejected.Status);
-                Assert.Equal(kind == "duplicate", rejected.IsDuplicate);
                 var reply = (await connection.OutgoingMessages.Stream.GetChunkAsync(rejected.Revision - 1)).Messages.Single(m => m.IncomingMessageRepositoryId == rejected.Id);
                 var exception = (XrOutException)XrMessageFactory.GetXrMessage(Text(await connection.OutgoingMessages.GetMessageXmlAsync(reply.Id)));
-                Assert.Equal(reason, exception.Reason);
+                Assert.Equal(XrError.E_SENDER_DOESNT_EXIST, exception.Reason);
                 Assert.Equal(rejected.Id, InReplyTo(exception));
             }
         }

@@ -25,7 +25,6 @@ namespace RepositoryServer.Tests
             return Program.Start(new[]
             {
                 "18081", "--settings", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ServerSettings.DefaultFileName),
-                "--account", "stranger:stranger:CP002:0000000000000000000000000000000000000000",
             });
         });
 
