@@ -315,8 +315,8 @@ namespace CYVANO.Gateway
         }
 
         /// <summary>
-        /// Inserts the row of a message the repository has, or updates its status; the user id and
-        /// UTI are known only when posting.
+        /// Inserts the row of a message the repository has, or updates its status and type (the
+        /// POST answer has no type yet); the user id and UTI are known only when posting.
         /// </summary>
         private void SaveSentMessage(IncomingMessage incoming, string userId, string uti)
         {
@@ -332,11 +332,11 @@ namespace CYVANO.Gateway
                     {
                         DateTime = incoming.Date,
                         RepositoryId = incoming.Id,
-                        UserId = userId ?? incoming.MessageId ?? "",
-                        Type = incoming.MessageType
+                        UserId = userId ?? incoming.MessageId ?? ""
                     };
                 }
 
+                row.Type = incoming.MessageType ?? row.Type;
                 row.CurrentStatus = Enum.TryParse(incoming.Status.ToString(), out SentMessageStatus status) ? status : SentMessageStatus.UNDEFINED;
                 row.CurrentStatusDateTime = incoming.StatusDate;
                 row.UTI = uti ?? row.UTI;

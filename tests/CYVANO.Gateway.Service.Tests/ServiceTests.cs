@@ -172,6 +172,7 @@ namespace CYVANO.Gateway.ServiceTests
                 var received = sent.Select(s => gateway.Rows(db => db.ReceivedMessages.Where(r => r.Id == s.ReceivedMessageId)).Single()).ToArray();
 
                 Assert.Equal(new[] { SentMessageStatus.REGISTERED, SentMessageStatus.REJECTED }, sent.Select(m => m.CurrentStatus).ToArray());
+                Assert.Equal("Trade", sent[0].Type);
                 Assert.Equal(new[] { ReceivedMessageType.Acknowledgement, ReceivedMessageType.Exception }, received.Select(m => m.Type).ToArray());
                 Assert.Equal(MessageContentType.Trade, received[0].ContentType);
                 Assert.Contains("XX999", received[1].Details);

@@ -175,6 +175,14 @@ namespace CYVANO.Gateway.Tests
                     Assert.Equal(new[] { "alpha", copy.UserId }, db.DraftMessages.OrderBy(m => m.Id).Select(m => m.UserId).ToArray());
                     Assert.Equal(copy.XmlContent, db.DraftMessages.Single(m => m.Id == copy.Id).XmlContent);
                 }
+
+                // A folder that is missing: each download says so and the handler goes on.
+                gateway.Settings.DraftFolder = Path.Combine(gateway.Settings.DraftFolder, "missing");
+                drafts.CheckCurrentItems(true);
+                drafts.DownloadCsvSelectedMessages();
+                await drafts.DownloadXmlSelectedMessages();
+
+                Assert.Equal(2, Errors(gateway).Count(e => e.Contains("download failed")));
             }
         }
 

@@ -146,21 +146,32 @@ namespace CYVANO.Gateway.Models
         /// </summary>
         protected List<T> CheckedMessages => Messages.Where(m => m.IsChecked).ToList();
 
+        /// <summary>
+        /// A failure (the folder missing, say) is reported as an Error service message.
+        /// </summary>
         public async Task DownloadXmlSelectedMessages()
         {
             var saved = 0;
 
-            foreach (var message in CheckedMessages)
+            try
             {
-                var path = Path.Combine(Folder, XmlFileName(message));
-                var xml = await GetXmlAsync(message, path);
-
-                if (xml != null)
+                foreach (var message in CheckedMessages)
                 {
-                    File.WriteAllText(path, xml);
-                }
+                    var path = Path.Combine(Folder, XmlFileName(message));
+                    var xml = await GetXmlAsync(message, path);
 
-                saved += File.Exists(path) ? 1 : 0;
+                    if (xml != null)
+                    {
+                        File.WriteAllText(path, xml);
+                    }
+
+                    saved += File.Exists(path) ? 1 : 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                _serviceWindow.AddNewServiceMessage($"XML download failed: {ex.Message}", ServiceMessageType.Error);
+                return;
             }
 
             _serviceWindow.AddNewServiceMessage($"{saved} message(s) saved to {Folder}", ServiceMessageType.Info);
@@ -168,11 +179,20 @@ namespace CYVANO.Gateway.Models
 
         public void DownloadCsvSelectedMessages()
         {
-            var path = Path.Combine(Folder, $"{CsvName}_{DateTime.Now:yyyyMMdd_HHmmss}.csv");
             var lines = new List<string> { string.Join(";", CsvHeader) };
+            string path;
 
-            lines.AddRange(CheckedMessages.Select(m => string.Join(";", CsvValues(m).Select(CsvField))));
-            File.WriteAllLines(path, lines, Encoding.UTF8);
+            try
+            {
+                path = Path.Combine(Folder, $"{CsvName}_{DateTime.Now:yyyyMMdd_HHmmss}.csv");
+                lines.AddRange(CheckedMessages.Select(m => string.Join(";", CsvValues(m).Select(CsvField))));
+                File.WriteAllLines(path, lines, Encoding.UTF8);
+            }
+            catch (Exception ex)
+            {
+                _serviceWindow.AddNewServiceMessage($"CSV download failed: {ex.Message}", ServiceMessageType.Error);
+                return;
+            }
 
             _serviceWindow.AddNewServiceMessage($"{lines.Count - 1} message(s) saved to {path}", ServiceMessageType.Info);
         }
