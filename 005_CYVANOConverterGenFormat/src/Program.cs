@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 
 namespace CYVANO.Converter.GenFormat
@@ -7,9 +8,16 @@ namespace CYVANO.Converter.GenFormat
     /// </summary>
     static class Program
     {
-        static void Main(string[] args)
+        static int Main(string[] args)
         {
+            if (args.Length < 3)
+            {
+                Console.Error.WriteLine("Usage: CYVANO.Converter.GenFormat.exe <schema> <product[,product...]> <output folder>");
+                return 2;
+            }
+
             CreateFormat.Create(args[0], args[1].Split(',').ToList(), args[2]);
+            return 0;
         }
     }
 }

@@ -5,14 +5,14 @@ namespace RepositoryHtmlPrintForm.Tests
 {
     public class GenerateHtmlTests
     {
-        // A swap trade as the repository receives it: signed envelope, message, trade header, product.
-        const string Trade =
+        // A trade as the repository receives it: signed envelope, message, trade header, product.
+        static string Trade(string product = "swap") =>
             "<rtsrep:signedDocument xmlns:rtsrep='http://www.fpml.ru/repository' xmlns='http://www.fpml.org/FpML-5/recordkeeping'>" +
             "<rtsrep:document><nonpublicExecutionReport>" +
             "<header><messageId messageIdScheme='UserMessageId'>MSG-1</messageId></header>" +
             "<isCorrection>false</isCorrection>" +
             "<trade><tradeHeader><partyTradeIdentifier><tradeId tradeIdScheme='TradeRefNbr'>T-42</tradeId></partyTradeIdentifier></tradeHeader>" +
-            "<swap><notional>1000000</notional></swap></trade>" +
+            $"<{product}><notional>1000000</notional></{product}></trade>" +
             "</nonpublicExecutionReport></rtsrep:document></rtsrep:signedDocument>";
 
         static string Print(string xml)
@@ -21,10 +21,13 @@ namespace RepositoryHtmlPrintForm.Tests
             return GenerateHtml.Html(xml);
         }
 
-        [Fact]
-        public void TradeIsPrintedWithItsHeaderAndEveryValue()
+        // fxSwap is the converter's own product.
+        [Theory]
+        [InlineData("swap")]
+        [InlineData("fxSwap")]
+        public void TradeIsPrintedWithItsHeaderAndEveryValue(string product)
         {
-            string html = Print(Trade);
+            string html = Print(Trade(product));
 
             Assert.Contains("<div class=\"pageheader\">nonpublicExecutionReport MSG-1</div>", html);
             Assert.Contains("tradeId [tradeIdScheme: TradeRefNbr]</span><span class=\"input\">T-42</span>", html);
@@ -38,7 +41,7 @@ namespace RepositoryHtmlPrintForm.Tests
                 "<rtsrep:signedDocument xmlns:rtsrep='http://www.fpml.ru/repository' xmlns='http://www.fpml.org/FpML-5/recordkeeping'>" +
                 "<rtsrep:document><nonpublicExecutionReportAcknowledgement>" +
                 "<header><messageId messageIdScheme='RepositoryMessageId'>ACK-7</messageId><sentBy>RTSREP</sentBy></header>" +
-                "<originalMessage>" + Trade + "</originalMessage>" +
+                "<originalMessage>" + Trade() + "</originalMessage>" +
                 "</nonpublicExecutionReportAcknowledgement></rtsrep:document></rtsrep:signedDocument>";
 
             string html = Print(ack);

@@ -92,10 +92,10 @@ namespace CYVANO.Converter.Convertation
         {
             // Message Header
             XElement headerMessage = new XElement(fpml + "header");
-            // The id has the form TableName-yyyyMMdd-hh:mm:ss-ItemId. Here hh is the 12-hour
-            // clock, while creationTimestamp uses 24-hour HH.
+            // The id has the form TableName-yyyyMMdd-HH:mm:ss-ItemId, on the 24-hour clock like
+            // creationTimestamp.
             headerMessage.Add(new XElement(fpml + "messageId", 
-                string.Format("{0}-{1:yyyyMMdd-hh:mm:ss}-{2}", FileName, dateTimeConvertation, FileId)));
+                string.Format("{0}-{1:yyyyMMdd-HH:mm:ss}-{2}", FileName, dateTimeConvertation, FileId)));
             headerMessage.Add(new XElement(fpml + "sentBy", senderCode));
             headerMessage.Add(new XElement(fpml + "sendTo", "SPB01"));
             headerMessage.Add(new XElement(fpml + "creationTimestamp", dateTimeConvertation.ToString("yyyy-MM-ddTHH:mm:ss")));

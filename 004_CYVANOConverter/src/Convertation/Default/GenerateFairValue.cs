@@ -41,7 +41,7 @@ namespace CYVANO.Converter.Convertation.Default
             //Correlation id
             XElement correlId = new XElement(Namespaces.fpml + "correlationId",
                                             new XAttribute("correlationIdScheme", ""),
-                                            string.Format("{0}-{1:yyyyMMdd-hh:mm:ss}-{2}", TableName, dateTimeConvertation, ItemId));
+                                            string.Format("{0}-{1:yyyyMMdd-HH:mm:ss}-{2}", TableName, dateTimeConvertation, ItemId));
 
             //trade valuation
             xmlMessage.Add(headerMessage);

@@ -78,8 +78,8 @@ namespace CYVANO.Converter.Convertation.Default
             }
 
             // Built from the table name, the conversion timestamp and ItemId, joined by hyphens,
-            // for example "Table-<yyyyMMdd-hh:mm:ss>-5".
-            XElement correlationId = new XElement(Namespaces.fpml + "correlationId", new XAttribute("correlationIdScheme", ""), string.Format("{0}-{1:yyyyMMdd-hh:mm:ss}-{2}", TableName, dateTimeConvertation, ItemId));
+            // for example "Table-<yyyyMMdd-HH:mm:ss>-5".
+            XElement correlationId = new XElement(Namespaces.fpml + "correlationId", new XAttribute("correlationIdScheme", ""), string.Format("{0}-{1:yyyyMMdd-HH:mm:ss}-{2}", TableName, dateTimeConvertation, ItemId));
 
             nonpublicExecutionReport.Add(messageHeader);
             nonpublicExecutionReport.Add(isCorrection);
