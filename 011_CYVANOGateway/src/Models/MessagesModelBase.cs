@@ -179,13 +179,13 @@ namespace CYVANO.Gateway.Models
 
         public void DownloadCsvSelectedMessages()
         {
+            var path = Path.Combine(Folder, $"{CsvName}_{DateTime.Now:yyyyMMdd_HHmmss}.csv");
             var lines = new List<string> { string.Join(";", CsvHeader) };
-            string path;
+
+            lines.AddRange(CheckedMessages.Select(m => string.Join(";", CsvValues(m).Select(CsvField))));
 
             try
             {
-                path = Path.Combine(Folder, $"{CsvName}_{DateTime.Now:yyyyMMdd_HHmmss}.csv");
-                lines.AddRange(CheckedMessages.Select(m => string.Join(";", CsvValues(m).Select(CsvField))));
                 File.WriteAllLines(path, lines, Encoding.UTF8);
             }
             catch (Exception ex)
