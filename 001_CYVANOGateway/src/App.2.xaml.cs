@@ -12,7 +12,7 @@ namespace CYVANO.Gateway
         private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             var logger = LogManager.GetLogger("Application");
-            logger.Fatal("DispatcherUnhandledException", e);
+            logger.Fatal(e.Exception, "DispatcherUnhandledException");
         }
     }
 }

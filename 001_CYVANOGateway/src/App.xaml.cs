@@ -15,7 +15,7 @@ namespace CYVANO.Gateway
         private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             var loggerErrors = LogManager.GetLogger("Application");
-            loggerErrors.Fatal("DispatcherUnhandledException", e);
+            loggerErrors.Fatal(e.Exception, "DispatcherUnhandledException");
         }
     }
 }

@@ -79,13 +79,13 @@ namespace CYVANO.Converter
             };
 
             // Everything from the last '.' onward is dropped, so part [5] must contain a dot.
-            // "TRADE.zip" becomes "TRADE".
-            string messageAction = strFileName[5].Substring(0, strFileName[5].LastIndexOf('.')).ToUpper();
+            // "TRADE.zip" becomes "TRADE"; a part without a dot gives no action and is reported.
+            string messageAction = strFileName[5].Substring(0, Math.Max(strFileName[5].LastIndexOf('.'), 0)).ToUpper();
             archive.Action = MessageActionGet.GetAction(messageAction);
 
             if (archive.Action == MessageAction.Undef)
             {
-                Errors.Add(new Interfaces.ParseError() { FileName = FileName, ErrorDescription = string.Format("В имени файла задан некорректный тип действия {0}", strFileName[5].Substring(0, strFileName[5].LastIndexOf('.'))) });
+                Errors.Add(new Interfaces.ParseError() { FileName = FileName, ErrorDescription = string.Format("В имени файла задан некорректный тип действия {0}", strFileName[5].Substring(0, Math.Max(strFileName[5].LastIndexOf('.'), 0))) });
                 return null;
             }
 

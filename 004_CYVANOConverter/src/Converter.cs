@@ -95,13 +95,13 @@ namespace CYVANO.Converter
       }
 
       // The last name part must carry an extension. Text after the last dot is cut off, so
-      // "TRADE.zip" becomes "TRADE".
-      string action = nameParts[5].Substring(0, nameParts[5].LastIndexOf('.')).ToUpper();
+      // "TRADE.zip" becomes "TRADE"; a part without a dot gives no action and is reported.
+      string action = nameParts[5].Substring(0, Math.Max(nameParts[5].LastIndexOf('.'), 0)).ToUpper();
       archiveBulk.Action = CYVANO.Converter.Helpers.MessageActionGet.GetAction(action);
 
       if (archiveBulk.Action == MessageAction.Undef)
       {
-        Errors.Add(new ParseError() { FileName = FileName, ErrorDescription = string.Format("В имени файла задан некорректный тип действия {0}", nameParts[5].Substring(0, nameParts[5].LastIndexOf('.'))) });
+        Errors.Add(new ParseError() { FileName = FileName, ErrorDescription = string.Format("В имени файла задан некорректный тип действия {0}", nameParts[5].Substring(0, Math.Max(nameParts[5].LastIndexOf('.'), 0))) });
         return null;
       }
 

@@ -125,6 +125,7 @@ namespace CYVANO.Converter.Tests
         [InlineData("X#CSV#KOI8#DC#S1#TRADE.zip", true)]     // encoding
         [InlineData("X#CSV#UTF8#PIPE#S1#TRADE.zip", true)]   // delimiter
         [InlineData("X#CSV#UTF8#DC#S1#CANCEL.zip", true)]    // action
+        [InlineData("X#CSV#UTF8#DC#S1#TRADE", true)]         // no extension
         public void BadArchiveOrNameIsReportedWithNullResult(string zipName, bool isZip)
         {
             List<ParseError> errors;

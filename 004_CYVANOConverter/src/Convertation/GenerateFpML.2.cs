@@ -101,10 +101,10 @@ namespace CYVANO.Converter.Convertation
         protected XElement GenerateMessageHeader(int FileId, string FileName)
         {
             XElement TradeCaptureReportHeader = new XElement(fpml + "header");
-            // The format is "{FileName}-{yyyyMMdd-hh:mm:ss}-{FileId}", and hh is the 12-hour
-            // clock, so 14:05:09 is written as 02:05:09. The subclasses build correlationId with
+            // The format is "{FileName}-{yyyyMMdd-HH:mm:ss}-{FileId}", and HH is the 24-hour
+            // clock, so 14:05:09 stays 14:05:09. The subclasses build correlationId with
             // the same pattern, so for one row the two ids are identical.
-            TradeCaptureReportHeader.Add(new XElement(fpml + "messageId", string.Format("{0}-{1:yyyyMMdd-hh:mm:ss}-{2}", FileName, dateTimeConvertation, FileId)));
+            TradeCaptureReportHeader.Add(new XElement(fpml + "messageId", string.Format("{0}-{1:yyyyMMdd-HH:mm:ss}-{2}", FileName, dateTimeConvertation, FileId)));
             TradeCaptureReportHeader.Add(new XElement(fpml + "sentBy", senderCode));
             TradeCaptureReportHeader.Add(new XElement(fpml + "sendTo", "SPB01"));
             // HH here is the 24-hour clock, and no UTC offset is written.

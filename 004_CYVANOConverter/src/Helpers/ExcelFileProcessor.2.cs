@@ -40,8 +40,8 @@ namespace CYVANO.Converter.Helpers
         }
 
         /// <summary>
-        /// Result row 0 holds column letters in place of the sheet's first row. Later rows are
-        /// stored at their sheet row index, and columns at their absolute index.
+        /// Result row 0 holds column letters in place of the sheet's first row. Later rows, blank
+        /// ones included, follow in sheet order, and columns are at their absolute index.
         /// </summary>
         private ExcelSheetItem GetWorksheet(Worksheet sheet)
         {
@@ -60,7 +60,7 @@ namespace CYVANO.Converter.Helpers
             }
 
 
-            for (rowNumber = sheet.Cells.FirstRowIndex + 1; rowNumber < sheet.Cells.Rows.Count; rowNumber++)
+            for (rowNumber = sheet.Cells.FirstRowIndex + 1; rowNumber <= sheet.Cells.LastRowIndex; rowNumber++)
             {
                     var row = sheet.Cells.GetRow(rowNumber);
 
@@ -77,18 +77,18 @@ namespace CYVANO.Converter.Helpers
                                 // 31.12.2020 becomes 2020-12-31.
                                 if (cell.Format.FormatType == CellFormatType.DateTime && cell.Format.FormatString == "dd\\.mm\\.yyyy")
                                 {
-                                    data[rowNumber][colNumber] = cell.DateTimeValue.ToString("yyyy-MM-dd");
+                                    data[rowNumber - sheet.Cells.FirstRowIndex][colNumber] = cell.DateTimeValue.ToString("yyyy-MM-dd");
                                 }
                                 else
-                                    if (cell.Format.FormatType == CellFormatType.Date || cell.Format.FormatType == CellFormatType.Percentage)
+                                    if (cell.Format.FormatType == CellFormatType.Date || cell.Format.FormatType == CellFormatType.DateTime)
                                     {
-                                        data[rowNumber][colNumber] = cell.DateTimeValue.ToString("yyyy-MM-dd");
+                                        data[rowNumber - sheet.Cells.FirstRowIndex][colNumber] = cell.DateTimeValue.ToString("yyyy-MM-dd");
                                     }
                                     else
                                     {
                                         // A decimal comma is turned into a point, so "1,5" becomes
                                         // "1.5".
-                                        data[rowNumber][colNumber] = cell.StringValue.Replace(",", ".");
+                                        data[rowNumber - sheet.Cells.FirstRowIndex][colNumber] = cell.StringValue.Replace(",", ".");
                                     }
                             }
                             catch(Exception ex)
@@ -102,7 +102,7 @@ namespace CYVANO.Converter.Helpers
                         {
                             // Missing cells become "", which is distinct from the null slots
                             // outside a row's range.
-                            data[rowNumber][colNumber] = "";
+                            data[rowNumber - sheet.Cells.FirstRowIndex][colNumber] = "";
                         }
                     }
             }

@@ -46,9 +46,9 @@ namespace CYVANO.Converter.Helpers
         result[0][j] = ExcelColumsHeaders.ColIndexToColLetter[j];
       }
 
-      // The sheet's first row is skipped, because the letter header takes its place. result[i] is
-      // the row just added only when FirstRowIndex is 0.
-      for (i = sheet.Cells.FirstRowIndex + 1; i < sheet.Cells.Rows.Count; i++)
+      // The sheet's first row is skipped, because the letter header takes its place. Every later
+      // row up to the last one, blank ones included, is at result[i - FirstRowIndex].
+      for (i = sheet.Cells.FirstRowIndex + 1; i <= sheet.Cells.LastRowIndex; i++)
       {
         Row row = sheet.Cells.GetRow(i);
         result.Add(new string[(sheet.Cells.LastColIndex + 1)]);
@@ -64,14 +64,14 @@ namespace CYVANO.Converter.Helpers
               // as ISO yyyy-MM-dd.
               if (cell.Format.FormatType == CellFormatType.Custom && cell.Format.FormatString == @"dd\.mm\.yyyy")
               {
-                result[i][j] = cell.DateTimeValue.ToString("yyyy-MM-dd");
+                result[i - sheet.Cells.FirstRowIndex][j] = cell.DateTimeValue.ToString("yyyy-MM-dd");
               }
               else if (cell.Format.FormatType == CellFormatType.Date || cell.Format.FormatType == CellFormatType.DateTime)
               {
-                result[i][j] = cell.DateTimeValue.ToString("yyyy-MM-dd");
+                result[i - sheet.Cells.FirstRowIndex][j] = cell.DateTimeValue.ToString("yyyy-MM-dd");
               }
               else
-                result[i][j] = cell.StringValue.Replace(",",".");
+                result[i - sheet.Cells.FirstRowIndex][j] = cell.StringValue.Replace(",",".");
             }
             catch (Exception ex)
             {
@@ -81,7 +81,7 @@ namespace CYVANO.Converter.Helpers
           }
 
           else
-            result[i][j] = "";
+            result[i - sheet.Cells.FirstRowIndex][j] = "";
         }
       }
 

@@ -30,7 +30,7 @@ namespace CYVANO.Converter.Helpers
 
         private static void Initialization()
         {
-            productToFormat = new Dictionary<string, XmlDescription>();
+            var formats = new Dictionary<string, XmlDescription>();
             XmlSerializer z = new XmlSerializer(typeof(List<XPathInformationItem>));
 
             string[] uurr = Assembly.GetExecutingAssembly().GetManifestResourceNames();
@@ -48,13 +48,13 @@ namespace CYVANO.Converter.Helpers
                     string Key = item.Replace("RR.Converter.Xml.", "").Replace(".xml", "");
 
                     // A duplicate key throws, and the exception is wrapped below.
-                    productToFormat.Add(Key, new XmlDescription(Key, format));
+                    formats.Add(Key, new XmlDescription(Key, format));
                 }
+                productToFormat = formats;
             }
             catch (Exception ex)
             {
-                // On failure the dictionary stays non-null and partly filled, so later accesses do
-                // not retry the load.
+                // On failure the dictionary stays null, so a later access retries the load.
                 throw new Exception("Инициализация не удалась!", ex);
             }
         }

@@ -29,7 +29,7 @@ namespace CYVANO.Converter.Helpers
 
     private static void Initialization()
     {
-      productToFormat = new Dictionary<string, XmlDescription>();
+      var formats = new Dictionary<string, XmlDescription>();
       XmlSerializer serializer = new XmlSerializer(typeof(List<XPathInformationItem>));
       string[] resourceNames = Assembly.GetExecutingAssembly().GetManifestResourceNames();
       try
@@ -45,11 +45,11 @@ namespace CYVANO.Converter.Helpers
             List<XPathInformationItem> in_elements = (List<XPathInformationItem>)serializer.Deserialize(reader);
             reader.Close();
             string instrCode = xmlResourceName.Replace("CYVANO.Converter.Xml.", "").Replace(".xml", "");
-            productToFormat.Add(instrCode, new XmlDescription(instrCode, in_elements));
+            formats.Add(instrCode, new XmlDescription(instrCode, in_elements));
 
           }
         }
-
+        productToFormat = formats;
       }
       catch (Exception ex)
       {

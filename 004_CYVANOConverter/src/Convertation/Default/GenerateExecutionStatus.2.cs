@@ -41,7 +41,7 @@ namespace CYVANO.Converter.Convertation.Default
             // Same text as the header messageId for this row, so the two ids always match.
             var correlationId = new XElement(fpml + "correlationId",
                 new XAttribute("correlationIdScheme", ""),
-                string.Format("{0}-{1:yyyyMMdd-hh:mm:ss}-{2}", TableName, dateTimeConvertation, ItemId));
+                string.Format("{0}-{1:yyyyMMdd-HH:mm:ss}-{2}", TableName, dateTimeConvertation, ItemId));
 
             tradeCaptureReport.Add(head);
             tradeCaptureReport.Add(isCorrectionElem);

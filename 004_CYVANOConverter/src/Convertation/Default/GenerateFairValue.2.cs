@@ -39,10 +39,10 @@ namespace CYVANO.Converter.Convertation.Default
             }
 
             // Same text as the header messageId for this row (table name, conversion time with a
-            // 12-hour clock, row index), with an empty scheme attribute.
+            // 24-hour clock, row index), with an empty scheme attribute.
             var correlationId = new XElement(fpml + "correlationId",
                 new XAttribute("correlationIdScheme", ""),
-                string.Format("{0}-{1:yyyyMMdd-hh:mm:ss}-{2}", TableName, dateTimeConvertation, ItemId));
+                string.Format("{0}-{1:yyyyMMdd-HH:mm:ss}-{2}", TableName, dateTimeConvertation, ItemId));
 
 
             // Order in the document: header, isCorrection, correlationId, then onBehalfOf,

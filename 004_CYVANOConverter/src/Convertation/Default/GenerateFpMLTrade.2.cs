@@ -43,6 +43,7 @@ namespace CYVANO.Converter.Convertation.Default
             // into this message.
             agreementDate = string.Empty;
             effectiveDate = string.Empty;
+            productIdCounter = 1;
 
             XDocument XDoc = new XDocument();
             XElement nonpublicExecutionReportElement = new XElement(Namespaces.fpml + "nonpublicExecutionReport",                  
@@ -63,7 +64,7 @@ namespace CYVANO.Converter.Convertation.Default
             // own id within one conversion run.
             XElement correlationIdElement = new XElement(Namespaces.fpml + "correlationId",
                                                                 new XAttribute("correlationIdScheme", ""),
-                                                                string.Format("{0}-{1:yyyyMMdd-hh:mm:ss}-{2}", TableName, dateTimeConvertation, ItemId));
+                                                                string.Format("{0}-{1:yyyyMMdd-HH:mm:ss}-{2}", TableName, dateTimeConvertation, ItemId));
 
             nonpublicExecutionReportElement.Add(headerElement);
             nonpublicExecutionReportElement.Add(isCorrectionElement);
@@ -571,7 +572,7 @@ namespace CYVANO.Converter.Convertation.Default
             }
         }
         /// <summary>
-        /// Counts productId leaves over this instance's lifetime. The first three get
+        /// Counts productId leaves of the current message (reset for every row). The first three get
         /// DerivativeCode, ConnectedCode and UnderlyingAsset, and later ones get no scheme.
         /// </summary>
         int productIdCounter = 1;
