@@ -54,6 +54,27 @@ namespace CYVANO.Xml.Tests
         }
 
         [Fact]
+        public void CompareTo_MasterAgreements_TakeEachPartyFromItsOwnMessage()
+        {
+            // The second message numbers the two banks the other way round.
+            var first = (XrInMasterAgreement)XrMessageFactory.GetXrMessage(Samples.MasterAgreement().Replace("PTY01", "P1").Replace("PTY02", "P2"));
+            var second = (XrInMasterAgreement)XrMessageFactory.GetXrMessage(Samples.MasterAgreement().Replace("PTY01", "P2").Replace("PTY02", "P1")
+                .Replace("<fpml:sentBy>BANK1<", "<fpml:sentBy>BANK2<").Replace(">B1<", ">B2<"));
+            first.Validate();
+            second.Validate();
+
+            var result = first.CompareTo(second, Samples.NoAgents);
+
+            Assert.True(result.Matched);
+            var merged = (XrInMasterAgreement)result.MergedXml;
+            Assert.Equal(new[] { "BANK1", "A1", "BANK2", "B2" }, new[]
+            {
+                merged.GetParty(merged.MasterAgreementParty1.Href).PartyId, merged.MasterAgreementParty1.MasterAgreementId,
+                merged.GetParty(merged.MasterAgreementParty2.Href).PartyId, merged.MasterAgreementParty2.MasterAgreementId
+            });
+        }
+
+        [Fact]
         public void Replies_AreBuiltFromTheIncomingMessage()
         {
             var invalid = (XrInTrade)XrMessageFactory.GetXrMessage(Samples.Trade(notional: "ten"));

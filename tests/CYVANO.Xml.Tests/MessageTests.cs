@@ -70,6 +70,29 @@ namespace CYVANO.Xml.Tests
         }
 
         [Fact]
+        public void BuiltPayload_KeepsTheFieldsOfTheMessage()
+        {
+            var loaTermination = XDocument.Parse(XrMessageFactory.GetXrMessage(Samples.LetterOfAttorneyTermination()).ToMergedXml());
+            Assert.Equal("2024-06-30", loaTermination.Descendants(XName.Get("terminationDate", Samples.Rts)).Single().Value);
+
+            var correction = XrMessageFactory.GetXrMessage(Samples.MasterAgreementTermination().Replace("<fpml:isCorrection>false<", "<fpml:isCorrection>true<"));
+            Assert.Equal("true", XDocument.Parse(correction.ToMergedXml()).Descendants(XName.Get("isCorrection", Samples.Fpml)).Single().Value);
+
+            // The product's own effectiveDate is not the amendment's.
+            var amendment = (XrInTradeAmendment)XrMessageFactory.GetXrMessage(Samples.TradeAmendment()
+                .Replace("</fpml:swap>", "<fpml:effectiveDate>2024-01-01</fpml:effectiveDate></fpml:swap>")
+                .Replace("</fpml:agreementDate>", "</fpml:agreementDate><fpml:effectiveDate>2024-03-06</fpml:effectiveDate>"));
+            Assert.Equal(new DateTime(2024, 3, 6), amendment.EffectiveDate);
+
+            var margin = new XrInMarginAmountReport("M6", "BANK1", "SPB01", new DateTime(2024, 3, 1, 10, 0, 0), "C6")
+            {
+                MarginAmountReportId = "MR-6", PortfolioOwner = "PTY01", CollateralPortfolio = "CP-6"
+            };
+            Assert.Equal(new[] { "marginAmountReportId", "portfolioOwnerReference", "collateralPortfolio" },
+                margin.MarginAmountReport.XElement.Elements().Select(e => e.Name.LocalName));
+        }
+
+        [Fact]
         public void Validate_UsesTheSchemasOfTheMessageVersion()
         {
             var valid = (XrInTrade)XrMessageFactory.GetXrMessage(Samples.Trade());

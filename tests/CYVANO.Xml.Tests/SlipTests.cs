@@ -21,6 +21,34 @@ namespace CYVANO.Xml.Tests
         }
 
         [Fact]
+        public void Setters_ReplaceTheElementTheyStandFor()
+        {
+            var information = new XrPartyTradeInformation(XrElement.Parse(
+                $"<partyTradeInformation xmlns='{Samples.Fpml}'><partyReference href='PTY01'/><relatedParty><partyReference href='PTY02'/></relatedParty>"
+                + "<timestamps><cleared>true</cleared></timestamps><reportingRegime><name>RU</name></reportingRegime></partyTradeInformation>"));
+
+            information.RelatedParty = new XrRelatedParty("PTY03", "Beneficiary");
+            information.Timestamps = new XrTimestamps { Cleared = "false" };
+            information.ReportingRegime = new XrReportingRegime { Name = "EU" };
+            Assert.Equal(new[] { "partyReference", "relatedParty", "timestamps", "reportingRegime" },
+                information.XElement.Elements().Select(e => e.Name.LocalName));
+            Assert.Equal("PTY03falseEU", information.RelatedParty.Href + information.Timestamps.Cleared + information.ReportingRegime.Name);
+
+            var timestamps = new XrTimestamps(XrElement.Parse(
+                $"<timestamps xmlns='{Samples.Fpml}'><timestamp><type>InPortfolio</type><value>2024-03-01T10:00:00</value></timestamp></timestamps>"));
+            timestamps.InPortfolio = new XrTimestamp("InPortfolio", "2024-03-02T10:00:00");
+            Assert.Equal("InPortfolio2024-03-02T10:00:00", Assert.Single(timestamps.XElement.Elements()).Value);
+
+            // A null value removes the element.
+            information.RelatedParty = null;
+            information.Timestamps = null;
+            information.ReportingRegime = null;
+            timestamps.InPortfolio = null;
+            Assert.Equal("partyReference", Assert.Single(information.XElement.Elements()).Name.LocalName);
+            Assert.Empty(timestamps.XElement.Elements());
+        }
+
+        [Fact]
         public void MasterAgreementId_GoesRightAfterThePartyReference()
         {
             var party = new XrMasterAgreementParty((XrElement)null);

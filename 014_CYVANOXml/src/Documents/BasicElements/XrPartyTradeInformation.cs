@@ -154,9 +154,9 @@ namespace CYVANO.Xml.Documents.BasicElements
             // timestamps. A null value only removes the element.
             set
             {
-                _reportingRegimeElement?.XElement.Remove();
+                ReportingRegime?.XElement.Remove();
                 _reportingRegimeElement = value;
-                AddChildAfter(_reportingRegimeElement, "fpml:timestamps");
+                AddChildAfter(_reportingRegimeElement?.XElement, "fpml:timestamps");
             }
         }
 
@@ -176,9 +176,9 @@ namespace CYVANO.Xml.Documents.BasicElements
             // partyReference.
             set
             {
-                _relatedPartyElement?.XElement.Remove();
+                RelatedParty?.XElement.Remove();
                 _relatedPartyElement = value;
-                AddChildAfter(_relatedPartyElement, "fpml:partyReference");
+                AddChildAfter(_relatedPartyElement?.XElement, "fpml:partyReference");
             }
         }
 
@@ -198,9 +198,9 @@ namespace CYVANO.Xml.Documents.BasicElements
             // other holders of the old wrapper keep a live object.
             set
             {
-                _timestampsElement?.XElement.Remove();
+                Timestamps?.XElement.Remove();
                 _timestampsElement = value;
-                AddChildAfter(_timestampsElement, "fpml:executionDateTime");
+                AddChildAfter(_timestampsElement?.XElement, "fpml:executionDateTime");
             }
         }
 

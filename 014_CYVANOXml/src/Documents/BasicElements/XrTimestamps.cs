@@ -117,10 +117,10 @@ namespace CYVANO.Xml.Documents.BasicElements
         /// </summary>
         private void SetXrTimestampProperty(ref XrTimestamp privateField, string type, XrTimestamp value)
         {
-            privateField?.XElement.Remove();
+            GetXrTimestampProperty(ref privateField, type)?.XElement.Remove();
             privateField = value;
-            // A null value only removes the old entry, provided the base call accepts null.
-            AddChildLast(privateField);
+            // A null value only removes the old entry.
+            AddChildLast(privateField?.XElement);
         }
     }
 }

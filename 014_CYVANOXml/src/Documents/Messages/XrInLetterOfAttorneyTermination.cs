@@ -45,6 +45,7 @@ namespace CYVANO.Xml.Documents.Messages
         {
             var doc = this["/rtsrep:signedDocument/rtsrep:document/*[1]/rtsrep:terminationLetterOfAttorney"];
             _letterOfAttorneyIdElement = rtsrep(doc, "letterOfAttorneyId", "", false);
+            _terminationDateElement = doc?["rtsrep:terminationDate"];
         }
 
         public override XrMessageType MessageType => XrMessageType.LetterOfAttorneyTermination;
@@ -59,8 +60,8 @@ namespace CYVANO.Xml.Documents.Messages
         {
             get
             {
-                // Looked up lazily on first read; when it is absent this returns null and the
-                // document is searched again on the next read.
+                // When it is absent this returns null and the document is searched again on the
+                // next read.
                 if (_terminationDateElement == null)
                 {
                     _terminationDateElement = this[

@@ -81,8 +81,8 @@ namespace CYVANO.Xml.Documents.Messages
                 if (_portfolioOwnerElement == null & create)
                 {
                     _portfolioOwnerElement = (XrElement)rtsrep("portfolioOwnerReference");
-                    // Both the owner and the collateral portfolio are inserted right after the
-                    // report id, so the one added later ends up before the other.
+                    // The owner goes right after the report id, and the collateral portfolio
+                    // after the owner.
                     MarginAmountReport.AddChildAfter(_portfolioOwnerElement, "rtsrep:marginAmountReportId");
                 }
             }
@@ -125,7 +125,7 @@ namespace CYVANO.Xml.Documents.Messages
                 if (_collateralPortfolioElement == null & create)
                 {
                     _collateralPortfolioElement = (XrElement)rtsrep("collateralPortfolio");
-                    MarginAmountReport.AddChildAfter(_collateralPortfolioElement, "rtsrep:marginAmountReportId");
+                    MarginAmountReport.AddChildAfter(_collateralPortfolioElement, "rtsrep:portfolioOwnerReference");
                 }
             }
 

@@ -491,7 +491,7 @@ namespace CYVANO.Xml.Documents.Messages
             {
                 // The href is resolved against the source message. On the next step it is replaced
                 // by the merged party id.
-                var partyMessagePartyInfo = taggedData.sourceMessge.GetParty(taggedData.mergedParty.Href);
+                var partyMessagePartyInfo = taggedData.sourceMessge.GetParty(taggedData.partyMessageParty.Href);
                 XrParty mergedXmlPartyInfo;
                 if (!addedParties.TryGetValue(partyMessagePartyInfo.PartyId, out mergedXmlPartyInfo))
                 {

@@ -165,7 +165,7 @@ namespace CYVANO.Xml.Documents.Messages
                 WriteFpmlVersionAttribute(),
 
                 WriteHeader(),
-                WriteIsCorrection(false),
+                WriteIsCorrection(IsCorrection),
                 WriteCorrelations(),
                 XrElement.rtsrep(
                     "terminationMasterAgreement",

@@ -28,9 +28,9 @@ namespace CYVANO.Xml.Documents.Messages.Trade
     
     protected override void InitializeImpl()
     {
-      // Searched anywhere in the document, so a date of the same name elsewhere can be picked up.
-      _agreementDateElement = this["//fpml:agreementDate"];
-      _effectiveDateElement = this["//fpml:effectiveDate"];
+      // Searched only in the amendment itself, so a date of the same name in the trade is not picked up.
+      _agreementDateElement = this["/rtsrep:signedDocument/rtsrep:document/*[1]/fpml:amendment/fpml:agreementDate"];
+      _effectiveDateElement = this["/rtsrep:signedDocument/rtsrep:document/*[1]/fpml:amendment/fpml:effectiveDate"];
     }
 
     public override XrMessageType MessageType => XrMessageType.TradeAmendment;
