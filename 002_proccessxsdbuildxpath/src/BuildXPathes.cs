@@ -200,11 +200,10 @@ namespace proccess_xsd_build_xpath
                         else if (elementAbstract != null && elementAbstract.Value == "true")
                         {
                             // An abstract head is never emitted itself. Each non-hidden
-                            // substitution-group member is emitted at the same path instead. The
-                            // contains() match can also pick up heads whose names only share a
-                            // substring.
+                            // substitution-group member is emitted at the same path instead. A
+                            // member names the head with or without a prefix.
                             foreach (XPathNavigator itemElement
-                                in node.Select(string.Format("//xsd:schema/xsd:element[contains(@substitutionGroup,'{0}')]" +
+                                in node.Select(string.Format("//xsd:schema/xsd:element[@substitutionGroup='{0}' or substring-after(@substitutionGroup,':')='{0}']" +
                                 "[not(./xsd:annotation/xsd:appinfo[@source='hide' and not(child::*)])]", elementName.Value), nsmanager))
                             {
                                 string item_element_name = itemElement.SelectSingleNode("@name").Value;
@@ -248,7 +247,7 @@ namespace proccess_xsd_build_xpath
                             {
                                 try
                                 {
-                                    ProcessXsd(node.SelectSingleNode(String.Format(@"//{0}/*[@name='{1}']", prefixToSchema[pnType.prefix], pnType.name), nsmanager), xpath, xpath_xsd, xpath_property, ref_att);
+                                    ProcessXsd(node.SelectSingleNode(String.Format(@"//{0}/*[@name='{1}']", prefixToSchema[pnType.prefix], pnType.name), nsmanager), xpath, xpath_xsd, xpath_property);
                                 }
                                 catch (System.Exception e)
                                 {

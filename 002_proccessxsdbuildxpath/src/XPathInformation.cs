@@ -39,8 +39,8 @@ namespace proccess_xsd_build_xpath
 
         /// <summary>
         /// Produces the attribute suffix used inside xpathProperty. It always starts with
-        /// "@[min=..]", so the emptiness check never fails. typeBase is null rather than "" when
-        /// unset, so "[baseType=]" is emitted then.
+        /// "@[min=..]", so the emptiness check never fails. "[baseType=..]" is emitted only when
+        /// typeBase is set.
         /// </summary>
         public override string ToString()
         {
@@ -52,7 +52,7 @@ namespace proccess_xsd_build_xpath
                 str += string.Format("[ai={0}]", "cbr");
             if (appinfo.Contains(AppInfo.emir))
                 str += string.Format("[ai={0}]", "emir");
-            if (typeBase != "")
+            if (!string.IsNullOrEmpty(typeBase))
                 str += string.Format("[baseType={0}]", typeBase);
             str += string.Format("[type={0}]", type);
 

@@ -75,8 +75,11 @@ namespace RepositoryHtmlPrintForm
             }
             else
             {
-                // A missing file throws from XDocument.Load and propagates to the caller; only
-                // errors inside CreateHtmlString are turned into HTML.
+                // A message type without a stylesheet gets the error page. A missing file throws
+                // from XDocument.Load and propagates to the caller; only errors inside
+                // CreateHtmlString are turned into HTML.
+                if (stStr == "")
+                    return htmlText;
                 stDoc = XDocument.Load(Path.Combine(XsltFolderPath, stStr));
             }
             string MessageType = null;
@@ -102,6 +105,8 @@ namespace RepositoryHtmlPrintForm
                 }
                 else
                 {
+                    if (SecondStr == "")
+                        return htmlText;
                     SecondDoc = XDocument.Load(Path.Combine(XsltFolderPath, SecondStr));
                 }
                 // Templates from the inner message's stylesheet are appended to the outer
@@ -128,14 +133,14 @@ namespace RepositoryHtmlPrintForm
         {
             // Returns the name already combined with XsltFolderPath, whereas GetXsltFileName
             // returns the bare name that callers combine themselves. Otherwise the selection rules
-            // are the same, except that an empty isCorrection value reaches Convert.ToBoolean here
+            // are the same, except that an empty isCorrection value reaches XmlConvert.ToBoolean here
             // and there is no bulk-product check.
             string stDocType = xml.XPathSelectElement(xpathStart, ns).Name.LocalName;
             bool isCorrection = false;
             XElement stDocCorr = xml.XPathSelectElement("//fpml:isCorrection", ns);
             if (stDocCorr != null)
             {
-                isCorrection = Convert.ToBoolean(stDocCorr.Value);
+                isCorrection = XmlConvert.ToBoolean(stDocCorr.Value.ToLowerInvariant());
             }
             switch (stDocType)
             {
@@ -274,12 +279,12 @@ namespace RepositoryHtmlPrintForm
 
             // The search covers the whole document, including any nested signed document, and the
             // first isCorrection found decides. An empty element counts as false.
-            // Convert.ToBoolean accepts only "True" or "False" in any case, with surrounding
-            // whitespace allowed; a value such as "1" throws FormatException.
+            // The value is an xs:boolean ("true", "false", "1" or "0", with surrounding
+            // whitespace allowed), read in any case.
             XElement stDocCorr = xml.XPathSelectElement("//fpml:isCorrection", ns);
             if (stDocCorr != null && stDocCorr.Value != "")
             {
-                isCorrection = Convert.ToBoolean(stDocCorr.Value);
+                isCorrection = XmlConvert.ToBoolean(stDocCorr.Value.ToLowerInvariant());
             }
 
             // A bulk product is handled before the message-type switch and ignores it completely.
@@ -459,7 +464,7 @@ namespace RepositoryHtmlPrintForm
                 transform.Load(xslt.CreateReader());
 
                 // Выполняем трансформацию
-                transform.Transform(xml.CreateReader(), null, writer);
+                transform.Transform(xml.CreateReader(), args, writer);
 
                 //Get the string
                 string result = writer.ToString();

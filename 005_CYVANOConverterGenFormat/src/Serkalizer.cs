@@ -195,6 +195,7 @@ namespace CYVANO.Converter.GenFormat
             xp.elementNs = elementNs;
             xp.elementName = elementName;
             xp.xmlPathLen = xmlPathLen;
+            xp.xsdPathLen = xsdPathLen;
             xp.elementPrefix = elementPrefix;
             xp.elementType = elementType;
 

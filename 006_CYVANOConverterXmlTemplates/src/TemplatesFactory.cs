@@ -166,10 +166,9 @@ namespace CYVANO.Converter.XmlTemplates
 
                     #region PRODUCT FX SINGLE LEG AMEND
                         case TemplateType.FXSINGLELEG_AMEND:
-                        // This branch asks the REPO class whether a custom template exists, not
-                        // the FxSingleLeg class; when it says yes, nothing is produced for this
-                        // sheet.
-                        var isCustomRepoAmend = Transform.REPO.IsExistCustomTemplate(templateOwner);
+                        // A custom FxSingleLeg template has no amendment form (it does not take
+                        // isAmendment), so nothing is produced for this sheet for such an owner.
+                        var isCustomRepoAmend = Transform.FxSingleLeg.IsExistCustomTemplate(templateOwner);
                         if (!isCustomRepoAmend)
                         {
                             for (int j = 1; j < ws.Cells.Rows.Count; ++j)

@@ -4,7 +4,7 @@ using System.Diagnostics;
 
 namespace CYVANO.PublicAPI
 {
-  [DebuggerDisplay("ACCOUNT {Login} {FirstName} {LastName} {LastName}")]
+  [DebuggerDisplay("ACCOUNT {Login} {FirstName} {MiddleName} {LastName}")]
   [DataContract(Namespace = "", Name = "account")]
   public sealed class Account
   {

@@ -139,7 +139,11 @@ namespace CYVANO.PublicAPI
             if (string.IsNullOrEmpty(contentType))
                 contentType = OCTET_STREAM;
 
-            return new FileContent(name, contentType, () => stream);
+            using (var memoryStream = new MemoryStream())
+            {
+                stream.CopyTo(memoryStream);
+                return FromByteArray(name, memoryStream.ToArray(), contentType);
+            }
         }
 
         internal static async Task<FileContent> FromHttpResponseAsync(HttpResponseMessage responseMessage)
@@ -150,9 +154,9 @@ namespace CYVANO.PublicAPI
             var contentType = responseMessage.Content.Headers.ContentType != null
                 ? responseMessage.Content.Headers.ContentType.MediaType
                 : OCTET_STREAM;
-            var stream = await responseMessage.Content.ReadAsStreamAsync();
+            var bytes = await responseMessage.Content.ReadAsByteArrayAsync();
 
-            return new FileContent(filename, contentType, () => stream);
+            return new FileContent(filename, contentType, () => new MemoryStream(bytes));
         }
     }
 }

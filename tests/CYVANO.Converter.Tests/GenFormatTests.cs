@@ -58,5 +58,29 @@ namespace CYVANO.Converter.Tests
             var ids = items.Where(i => i.xmlPathLen == 2).ToDictionary(i => i.elementName, i => i.id);
             Assert.Equal(new Dictionary<string, int> { { "journal", 1 }, { "optional", -1 }, { "required", 2 } }, ids);
         }
+
+        [Fact]
+        public void RefSiteCardinalityStaysOnTheReferencedElementAlone()
+        {
+            var dir = TempDir();
+            var schema = Path.Combine(dir, "t.xml");
+            File.WriteAllText(schema, @"<s xmlns:xsd='http://www.w3.org/2001/XMLSchema'>
+<xsd:schema targetNamespace='http://www.fpml.org/FpML-5/recordkeeping'>
+  <xsd:element name='t' type='T'/>
+  <xsd:complexType name='T'><xsd:sequence><xsd:element ref='party' maxOccurs='unbounded'/></xsd:sequence></xsd:complexType>
+  <xsd:element name='party' type='Party'/>
+  <xsd:complexType name='Party'><xsd:sequence><xsd:element name='partyId' type='xsd:string'/></xsd:sequence></xsd:complexType>
+</xsd:schema></s>");
+
+            CreateFormat.Create(schema, new List<string> { "t" }, dir);
+
+            List<XPathInformationItem> items;
+            using (var f = File.OpenRead(Path.Combine(dir, "Xml", "t.xml")))
+                items = (List<XPathInformationItem>)new XmlSerializer(typeof(List<XPathInformationItem>)).Deserialize(f);
+            var party = items.First(i => i.elementName == "party").xpathProperty;
+            var partyId = items.Single(i => i.elementName == "partyId").xpathProperty;
+            Assert.EndsWith("[max=unbounded][type=]", party);
+            Assert.Equal(party + "/fpml:sequence@[min=1][type=]/fpml:partyId@[min=1][type=string]", partyId);
+        }
     }
 }

@@ -69,5 +69,18 @@ namespace CYVANO.PublicAPI.Tests
                 Assert.Equal("<reply/>", System.Text.Encoding.UTF8.GetString(file.ToByteArray()));
             }
         }
+
+        [Fact]
+        public async Task FileFromResponseOrStreamReadsMoreThanOnce()
+        {
+            using (var connection = Connect())
+            {
+                var fromResponse = await connection.OutgoingMessages.GetMessageXmlAsync("M1");
+                var fromStream = FileContent.FromStream("a.xml", new System.IO.MemoryStream(new byte[] { 1, 2, 3 }));
+                foreach (var file in new[] { fromResponse, fromStream })
+                    Assert.Equal(file.ToByteArray(), file.ToByteArray());
+                Assert.Equal(3, fromStream.ToByteArray().Length);
+            }
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using RepositoryHtmlPrintForm;
 using Xunit;
 
@@ -50,6 +52,21 @@ namespace RepositoryHtmlPrintForm.Tests
             Assert.Contains("sentBy</span><span class=\"input\">RTSREP</span>", html);
             // Rows with attributes come only from the trade's form merged into the reply's one.
             Assert.Contains("tradeId [tradeIdScheme: TradeRefNbr]</span><span class=\"input\">T-42</span>", html);
+        }
+
+        // Stylesheets read from a folder: they get the folder as $path; a type without one gets the error page.
+        [Fact]
+        public void StylesheetFolderIsPassedAsPath_AndAnUnknownTypeGetsTheErrorPage()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "xslt-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "swap_trade.xsl"),
+                "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:param name='path'/>" +
+                "<xsl:template match='/'><p><xsl:value-of select='$path'/></p></xsl:template></xsl:stylesheet>");
+            GenerateHtml.XsltFolderPath = dir;
+
+            Assert.Contains("<p>" + dir + "</p>", GenerateHtml.Html(Trade()));
+            Assert.Contains("<h3>Message type is not defined!", GenerateHtml.Html(Trade().Replace("nonpublicExecutionReport", "tradeNotice")));
         }
     }
 }

@@ -61,7 +61,7 @@ namespace CYVANO.Converter.XmlTemplates.Transform
                     }
 
                     // partyItem is the anchor after which other documents' related parties are
-                    // inserted; a later document with a relatedParty throws if the shell has none.
+                    // inserted; if the shell has none, they go after the sender's references.
                     partyItem = docRes.Document.XPathSelectElement(string.Format("//fpml:partyTradeInformation[./fpml:partyReference/@href='{0}']/fpml:relatedParty", senderCode), namespaceManager);
                     bulkProd = new XElement(rtsrep + "bulkProduct");
                     // The first element after tradeHeader is taken as the product; it is removed
@@ -89,13 +89,12 @@ namespace CYVANO.Converter.XmlTemplates.Transform
                 {
                     var bpartyRef = relatedParty.XPathSelectElement(".//fpml:partyReference", namespaceManager).Attribute("href").Value;
 
-                    // The path starts with //, so the search runs over the whole shell document,
-                    // not only under partyItem; a related party already present anywhere is not
-                    // added twice.
-                    var bitem = partyItem.XPathSelectElement(string.Format("//fpml:relatedParty[./fpml:partyReference/@href='{0}']", bpartyRef), namespaceManager);
+                    // The search runs over the whole shell document; a related party already
+                    // present anywhere is not added twice.
+                    var bitem = docRes.XPathSelectElement(string.Format("//fpml:relatedParty[./fpml:partyReference/@href='{0}']", bpartyRef), namespaceManager);
                     if (bitem == null)
                     {
-                        partyItem.AddAfterSelf(relatedParty);
+                        (partyItem ?? docRes.XPathSelectElement(string.Format("//fpml:partyTradeInformation[./fpml:partyReference/@href='{0}']/*[self::fpml:partyReference or self::fpml:accountReference][last()]", senderCode), namespaceManager)).AddAfterSelf(relatedParty);
                     }
                 }
 

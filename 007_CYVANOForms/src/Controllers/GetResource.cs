@@ -9,9 +9,11 @@ namespace CYVANO.Forms.Controllers
             var s = SelfHostRunner.ExecAssembly
                 .GetManifestResourceStream(resourceName);
 
-            var sr = new StreamReader(s);
-            var content = sr.ReadToEnd();
-            return content;
+            using (var sr = new StreamReader(s))
+            {
+                var content = sr.ReadToEnd();
+                return content;
+            }
         }
 
     }

@@ -26,7 +26,16 @@ namespace CYVANO.Forms.Controllers
         {
             var validationResults = new List<ValidationResult>();
 
-			XDocument doc = XDocument.Parse(xmlString);
+			XDocument doc;
+			try
+			{
+				doc = XDocument.Parse(xmlString);
+			}
+			catch (System.Xml.XmlException ex)
+			{
+				validationResults.Add(new ValidationResult { severity = XmlSeverityType.Error.ToString(), message = ex.Message });
+				return validationResults;
+			}
 
 			doc.Validate(SelfHostRunner.XsdSchemas, new ValidationEventHandler((object o, ValidationEventArgs ev) => 
             {
