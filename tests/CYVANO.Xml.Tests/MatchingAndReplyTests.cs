@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using CYVANO.Xml.Documents;
 using CYVANO.Xml.Documents.Messages;
 using CYVANO.Xml.Documents.Messages.Trade;
 using CYVANO.Xml.Matching;
@@ -8,6 +10,7 @@ using Xunit;
 
 namespace CYVANO.Xml.Tests
 {
+    [Collection("Schema configuration")]
     public class MatchingAndReplyTests
     {
         public MatchingAndReplyTests() => Samples.UseTestSchemas();
@@ -34,6 +37,15 @@ namespace CYVANO.Xml.Tests
             Assert.Equal(new[] { "T-1", "T-2" }, new[] { merged.Party1TradeId.TradeId, merged.Party2TradeId.TradeId });
             Assert.Equal("P-1", merged.Product.ProductId);
             Assert.Null(merged.Product["fpml:comment"]);
+        }
+
+        [Fact]
+        public void SamePathElements_WithRepeatedValues_CompareByCount()
+        {
+            XrElement[] Values(params string[] values) => values.Select(v => XrElement.Parse($"<v>{v}</v>")).ToArray();
+
+            Assert.True(ComparisonHelpers.CompareSamePathElements("/v", Values("a", "a", "b").ToList(), Values("b", "a", "a").ToList()).AreEqual);
+            Assert.False(ComparisonHelpers.CompareSamePathElements("/v", Values("a", "a", "b").ToList(), Values("a", "b", "b").ToList()).AreEqual);
         }
 
         [Fact]
@@ -101,10 +113,19 @@ namespace CYVANO.Xml.Tests
             matching.AddMandatoryElementsDifference(new XrXpathComparisonResult("/a/b", ReconciliationType.Mandatory, "1", "2"));
             matching.AddOptionallyElementsDifference(new XrXpathComparisonResult("/a/c", ReconciliationType.Optional, "x", "y"));
             matching.AddNotXpathBindedDifference("parties differ");
-            var difference = XDocument.Parse(new XrOutReportDifference("OUT-4", "SPB01", "BANK1", "C1", "M2", matching).ToXml());
+            var reportXml = new XrOutReportDifference("OUT-4", "SPB01", "BANK1", "C1", "M2", matching).ToXml();
+            var difference = XDocument.Parse(reportXml);
             Assert.Equal(new[] { "Error /a/b", "Warning /a/c", "Error parties differ" },
                 difference.Descendants(XName.Get("difference", Samples.Rts)).Select(d =>
                     d.Element(XName.Get("differenceSeverity", Samples.Rts)).Value + " " + d.Element(XName.Get("element", Samples.Rts)).Value));
+
+            // A report read back and rebuilt (as Validate does after Rebuild) writes the same payload.
+            string WithoutTime(string xml) => Regex.Replace(xml, "creationTimestamp>[^<]*<", "");
+            var readReport = new XrOutReportDifference(reportXml);
+            readReport.Rebuild();
+            readReport.Validate();
+            Assert.True(readReport.IsXmlValid);
+            Assert.Equal(WithoutTime(reportXml), WithoutTime(readReport.ToXml()));
         }
 
         private sealed class KindNamer : XrMessageProcessor<string>

@@ -2,15 +2,19 @@ using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using CYVANO.Xml.Documents;
 using CYVANO.Xml.Documents.BasicElements;
 using CYVANO.Xml.Documents.Messages;
 using CYVANO.Xml.Documents.Messages.Trade;
+using CYVANO.Xml.Documents.Products.Bulk;
+using CYVANO.Xml.XmlSchema;
 using Xunit;
 
 namespace CYVANO.Xml.Tests
 {
+    [Collection("Schema configuration")]
     public class MessageTests
     {
         public MessageTests() => Samples.UseTestSchemas();
@@ -90,6 +94,68 @@ namespace CYVANO.Xml.Tests
             };
             Assert.Equal(new[] { "marginAmountReportId", "portfolioOwnerReference", "collateralPortfolio" },
                 margin.MarginAmountReport.XElement.Elements().Select(e => e.Name.LocalName));
+        }
+
+        [Fact]
+        public void MergedOutput_LeavesThePlainOutputAsItWas()
+        {
+            var built = new XrInExecutionStatus("M5", "BANK1", "SPB01", new DateTime(2024, 3, 1, 10, 0, 0), "C5") { TradeId = "T-9" };
+            built.ExecutionStatusReportId = "ES-9";
+            var plain = built.ToXml();
+
+            built.ToMergedXml();
+            Assert.Equal(plain, built.ToXml());
+            built.ToMergedByteArray();
+            Assert.Equal(plain, built.ToXml());
+        }
+
+        [Fact]
+        public void WithoutTheSchemaSection_TheDefaultVersionIsActive()
+        {
+            var configured = XmlSchemaConfiguration.Current;
+            XmlSchemaConfiguration.Current = null;
+            try
+            {
+                Assert.Equal(1, XmlSchemaConfiguration.Current.ActiveVersion);
+            }
+            finally
+            {
+                XmlSchemaConfiguration.Current = configured;
+            }
+        }
+
+        [Fact]
+        public void BulkProduct_HoldsOnlyItsOwnItems()
+        {
+            string Bulk(params string[] ids) => "<rtsrep:bulkProduct>"
+                + string.Concat(ids.Select(id => $"<rtsrep:productItem><rtsrep:localTradeId>{id}</rtsrep:localTradeId></rtsrep:productItem>")) + "</rtsrep:bulkProduct>";
+
+            var trade = (XrInTrade)XrMessageFactory.GetXrMessage(Regex.Replace(Samples.Trade(), "<fpml:swap>.*</fpml:swap>", Bulk("A", "B")));
+            var bulk = Assert.IsType<XrBulkProduct>(trade.Product);
+            Assert.Equal(new[] { "A", "B" }, bulk.BulkProductItems.Select(i => i.LocalTradeId));
+            Assert.Equal("", bulk.ProductId);
+
+            var two = XrElement.Parse($"<list xmlns:rtsrep='{Samples.Rts}'>{Bulk()}{Bulk("C")}</list>");
+            Assert.Equal(new[] { 0, 1 }, two.Elements.Select(e => new XrBulkProduct(e).BulkProductItems.Count));
+        }
+
+        [Fact]
+        public void ElementsOrder_KeepsTheChildrenItDoesNotName()
+        {
+            var information = new XrPartyTradeInformation(XrElement.Parse($"<partyTradeInformation xmlns='{Samples.Fpml}'><partyReference href='PTY01'/>"
+                + "<isAccountingHedge>false</isAccountingHedge><reportingRegime><name>RU</name></reportingRegime></partyTradeInformation>"));
+            information.CollateralizationType = "Full";
+            Assert.Equal(new[] { "partyReference", "collateralizationType", "reportingRegime", "isAccountingHedge" },
+                information.XElement.Elements().Select(e => e.Name.LocalName));
+        }
+
+        [Fact]
+        public void ElementsOrder_LeavesAloneChildrenItDoesNotName()
+        {
+            // FpML's own timestamps, none of which ElementsOrder names.
+            var timestamps = new XrTimestamps(XrElement.Parse($"<timestamps xmlns='{Samples.Fpml}'><orderEntered>2024-03-01T09:00:00</orderEntered></timestamps>"));
+            timestamps.AddChildAfter(XrElement.fpml("orderSubmitted", "2024-03-01T09:01:00"), "fpml:orderEntered");
+            Assert.Equal(new[] { "orderEntered", "orderSubmitted" }, timestamps.XElement.Elements().Select(e => e.Name.LocalName));
         }
 
         [Fact]

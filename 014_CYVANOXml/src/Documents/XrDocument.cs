@@ -200,16 +200,17 @@ namespace CYVANO.Xml.Documents
                 return;
             }
 
-            this._mandatoryReconcilingElements = new Dictionary<string, List<XrElement>>();
-            this._optionallyReconcilingElements = new Dictionary<string, List<XrElement>>();
-            this._notReconcilingElements = new Dictionary<string, List<XrElement>>();
-
             // Sorting needs a validation result first; an unvalidated document is validated here,
-            // which can throw if the schema version cannot be loaded.
+            // which can throw if the schema version cannot be loaded. The groups are made only
+            // after it, so a failed validation leaves nothing cached and the next access retries.
             if (!this.IsXmlValid.HasValue)
             {
                 this.Validate();
             }
+
+            this._mandatoryReconcilingElements = new Dictionary<string, List<XrElement>>();
+            this._optionallyReconcilingElements = new Dictionary<string, List<XrElement>>();
+            this._notReconcilingElements = new Dictionary<string, List<XrElement>>();
 
             // An invalid document leaves all three groups empty rather than null, so callers see
             // no elements instead of an error.
@@ -428,11 +429,15 @@ namespace CYVANO.Xml.Documents
         {
             if (!this._hash.HasValue)
             {
+                // The elements are read before the seed is kept, so a validation that throws
+                // leaves no hash cached.
+                var mandatoryReconcilingElements = this.MandatoryReconcilingElements;
+
                 // Seed of -1 means a document with no mandatory elements, or one that failed
                 // validation, hashes to -1.
                 this._hash = -1;
 
-                foreach (var elementsBunch in this.MandatoryReconcilingElements)
+                foreach (var elementsBunch in mandatoryReconcilingElements)
                 {
                     foreach (var element in elementsBunch.Value)
                     {

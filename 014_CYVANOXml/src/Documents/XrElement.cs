@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -114,7 +115,7 @@ namespace CYVANO.Xml.Documents
 				dateTimeValue = value;
 				// This writes only the date part in xsd:date form, so a time of day set here is
 				// dropped from the XML but kept in the cache.
-				XElement.Value = dateTimeValue.ToString("yyyy-MM-dd");
+				XElement.Value = dateTimeValue.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -865,6 +866,8 @@ namespace CYVANO.Xml.Documents
 
 			foreach (var elementName in elementsNames)
 			{
+				// Names missing from ElementsOrder have no place in it and are not checked.
+				if (!intersection.Contains(elementName)) continue;
 				// Siblings with the same name next to each other match the current entry, so
 				// repeated elements keep their place.
 				if (i2.Current != null && i2.Current.ToString() == elementName) continue;
@@ -901,6 +904,11 @@ namespace CYVANO.Xml.Documents
 					// come back in intersection order, so every check passes.
 					AddChildLast(element);
 				}
+			}
+			// Children whose names are missing from ElementsOrder go back last, in their order.
+			foreach (var element in elements.Where(i => !intersection.Contains(i.Name.LocalName)))
+			{
+				AddChildLast(element);
 			}
 		}
 

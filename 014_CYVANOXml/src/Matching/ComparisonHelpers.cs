@@ -94,11 +94,11 @@ namespace CYVANO.Xml.Matching
             var firstValues = firstElements.Select(i => i.AsString).ToList();
             var secondValues = secondElements.Select(i => i.AsString).ToList();
 
-            // Intersect removes duplicates, so lists with repeats count as unequal even when they
-            // hold the same values, e.g. [a,a] vs [a,a] gives 1 common against a count of 2.
-            var common = firstValues.Intersect(secondValues);
+            // The sorted lists are compared, so each value must occur as often on both sides, e.g.
+            // [a,a,b] equals [a,b,a] but not [a,b,b].
+            var sameValues = firstValues.OrderBy(i => i, StringComparer.Ordinal).SequenceEqual(secondValues.OrderBy(i => i, StringComparer.Ordinal));
             // With several elements the order is ignored and attributes are not compared.
-            if (firstValues.Count == secondValues.Count && common.Count() == firstValues.Count)
+            if (firstValues.Count == secondValues.Count && sameValues)
             {
                 return new XrXpathComparisonResult(xpath, ReconciliationType.Mandatory);
             }

@@ -154,9 +154,9 @@ namespace CYVANO.Xml.Matching
             _xpath.Add(element1);
             if (!element1.HasChildren && !element2.HasChildren)
             {
-                // Leaves are compared by XrElement hash, not by text, so the equality rules are
-                // whatever GetHashCode implements.
-                if (element1.GetHashCode() == element2.GetHashCode())
+                // Leaves are compared by XrElement hash and by text, so two different values
+                // whose hashes collide still count as a difference.
+                if (element1.GetHashCode() == element2.GetHashCode() && element1.AsString == element2.AsString)
                 {//match
                     _xpath.RemoveLast();
                     return result;

@@ -26,11 +26,10 @@ namespace CYVANO.Xml.XmlSchema
                     if (xmlSchemaConfigurationSection == null)
                     {
                         // Without a "repo/xsdSchema" section the defaults apply and the active
-                        // version is -1, the cache's placeholder for "configured version".
+                        // version is 1, the section's default, not the cache's placeholder -1.
                         xmlSchemaConfigurationSection = new XmlSchemaConfigurationSection
                             {
-                                ActiveVersion = 
-                                    XmlSchemaCache.DefaultSchemaVersion
+                                ActiveVersion = 1
                             };
                     }
 

@@ -2,6 +2,7 @@ using static CYVANO.Xml.Documents.XrElement;
 using CYVANO.Xml.Matching;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace CYVANO.Xml.Documents.Messages
@@ -110,7 +111,7 @@ namespace CYVANO.Xml.Documents.Messages
                 {
                     // A new date element is written as yyyy-MM-dd, e.g. 2024-03-05, with no time
                     // part.
-                    _statusDateElement = (XrElement)rtsrep("statusDate", value.ToString("yyyy-MM-dd"));
+                    _statusDateElement = (XrElement)rtsrep("statusDate", value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 }
                 else
                 {

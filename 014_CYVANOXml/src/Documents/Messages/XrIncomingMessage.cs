@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using CYVANO.Xml.Documents.BasicElements;
@@ -50,7 +51,7 @@ namespace CYVANO.Xml.Documents.Messages
                     new XElement(XmlToolkit.fpml + "sentBy", SentBy),
                     new XElement(XmlToolkit.fpml + "sendTo", SendTo),
                     new XElement(XmlToolkit.fpml + "creationTimestamp",
-                        CreationTimestamp.ToString("yyyy-MM-ddTHH:mm:ss")),
+                        CreationTimestamp.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture)),
                     new XElement(XmlToolkit.fpml + "implementationSpecification",
                         new XElement(XmlToolkit.fpml + "version", SchemaVersion)));
         }

@@ -214,7 +214,8 @@ namespace CYVANO.Xml.Documents.Messages
     }
 
     /// <summary>
-    /// Always rebuilds, because XDoc may hold an earlier build made without registered information.
+    /// Always rebuilds, because XDoc may hold an earlier build made without registered information;
+    /// the merged build is dropped afterwards, so later output and validation build the plain one.
     /// </summary>
     public string ToMergedXml()
     {
@@ -222,7 +223,9 @@ namespace CYVANO.Xml.Documents.Messages
       BuildXDoc(true);
       CleanAttributes();
 
-      return base.ToXml();
+      var xml = base.ToXml();
+      Rebuild();
+      return xml;
     }
 
     /// <summary>
@@ -269,7 +272,9 @@ namespace CYVANO.Xml.Documents.Messages
       BuildXDoc(true);
       CleanAttributes();
 
-      return base.ToByteArray();
+      var bytes = base.ToByteArray();
+      Rebuild();
+      return bytes;
     }
   }
 }

@@ -12,10 +12,12 @@ namespace CYVANO.Xml.Documents.Messages
     {
         public XrOutReportDifference(string xml):base(xml)
         {
+            Initialize();
         }
 
         public XrOutReportDifference(byte[] dataData):base(dataData)
         {
+            Initialize();
         }
 
         public XrOutReportDifference(string messageId, string sentBy, string sendTo, string correlationId,
@@ -26,6 +28,26 @@ namespace CYVANO.Xml.Documents.Messages
             MatchingResult = matchingResult;
         }
 
+        /// <summary>
+        /// Reads back what GetPayload writes: a Warning entry is an optional difference, an Error
+        /// entry with an empty message a mandatory one, and any other Error entry a difference
+        /// bound to no element.
+        /// </summary>
+        private void Initialize()
+        {
+            CounterPartyMessageId = this["//rtsrep:counterPartyMessageId"]?.AsString;
+            MatchingResult = new XrMessageMatchingResult();
+            foreach (var difference in SelectElements("//rtsrep:difference") ?? new XrElement[0])
+            {
+                var element = difference["rtsrep:element"]?.AsString;
+                if (difference["rtsrep:differenceSeverity"]?.AsString == "Warning")
+                    MatchingResult.AddOptionallyElementsDifference(new XrXpathComparisonResult(element, ReconciliationType.Optional));
+                else if (string.IsNullOrEmpty(difference["rtsrep:message"]?.AsString))
+                    MatchingResult.AddMandatoryElementsDifference(new XrXpathComparisonResult(element, ReconciliationType.Mandatory));
+                else
+                    MatchingResult.AddNotXpathBindedDifference(element);
+            }
+        }
 
         public override XrMessageType MessageType
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using CYVANO.Xml.XmlSchema;
 
@@ -58,7 +59,7 @@ namespace CYVANO.Xml.Documents.Messages
                         new XAttribute("messageIdScheme", "UserMessageId"), InReplyToPartyMessageId.Id),
                     new XElement(XmlToolkit.fpml + "sentBy", SentBy),
                     new XElement(XmlToolkit.fpml + "sendTo", SendTo),
-                    new XElement(XmlToolkit.fpml + "creationTimestamp", System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")),
+                    new XElement(XmlToolkit.fpml + "creationTimestamp", System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture)),
                     new XElement(XmlToolkit.fpml + "implementationSpecification",
                         new XElement(XmlToolkit.fpml + "version", XmlSchemaConfiguration.Current.ActiveVersion)));
         }

@@ -24,10 +24,10 @@ namespace CYVANO.Xml.Documents.Messages
     }
 
     /// <summary>
-    /// The new element is given a placeholder name; XElement replaces it with "signature" as soon
-    /// as any setter marks the object modified.
+    /// The new element is an empty signature; XElement rebuilds it with its content as soon as any
+    /// setter marks the object modified.
     /// </summary>
-    public XrSignature() : base(new XElement(BuildName("partyTradeIdentifier", XmlToolkit.rtsrep)))
+    public XrSignature() : base(new XElement(BuildName("signature", XmlToolkit.rtsrep)))
     {
       Initialize();
     }

@@ -47,8 +47,14 @@ namespace CYVANO.Xml.Documents.Products
 
 		public string ProductId
 		{
-			get => _productIdElement.AsString;
-			set => _productIdElement.AsString = value;
+			get => _productIdElement?.AsString ?? "";
+			set
+			{
+				if (_productIdElement == null)
+					_productIdElement = XrElement.fpml(this, "productId", "", false);
+
+				_productIdElement.AsString = value;
+			}
 		}
 
 		#endregion

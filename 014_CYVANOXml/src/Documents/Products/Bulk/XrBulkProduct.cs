@@ -16,9 +16,9 @@ namespace CYVANO.Xml.Documents.Products.Bulk
         {
             BulkProductItems = new List<XrBulkProductItem>();
 
-            // The path starts with "//", so it searches the whole document and not only this
-            // element; an element with no items gives an empty list.
-            foreach (var productItem in element.SelectElements("//rtsrep:productItem"))
+            // Only this element's own productItem children are taken; an element with no items
+            // gives an empty list.
+            foreach (var productItem in element.SelectElements("rtsrep:productItem"))
                 BulkProductItems.Add(new XrBulkProductItem(productItem));
         }
 
