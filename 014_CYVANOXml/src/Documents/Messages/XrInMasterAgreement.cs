@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using CYVANO.Xml.Documents.BasicElements;
@@ -280,7 +281,7 @@ namespace CYVANO.Xml.Documents.Messages
                     // A new element is written as text in yyyy-MM-dd form. An existing one goes
                     // through AsDateTime.
                     _masterAgreementDateElement = XrElement.rtsrep("masterAgreementDate",
-                        value.ToString("yyyy-MM-dd"));
+                        value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 }
                 else
                 {

@@ -1,5 +1,6 @@
 using static CYVANO.Xml.Documents.XrElement;
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace CYVANO.Xml.Documents.Messages.Trade
@@ -42,7 +43,7 @@ namespace CYVANO.Xml.Documents.Messages.Trade
       set
       {
         if(_agreementDateElement == null)
-          _agreementDateElement = new XrElement(XmlToolkit.fpml + "agreementDate", value.ToString("yyyy-MM-dd"));
+          _agreementDateElement = new XrElement(XmlToolkit.fpml + "agreementDate", value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
         else
           _agreementDateElement.AsDate = value;          
       }
@@ -54,7 +55,7 @@ namespace CYVANO.Xml.Documents.Messages.Trade
       set
       {
         if(_effectiveDateElement == null)
-          _effectiveDateElement = new XrElement(XmlToolkit.fpml + "effectiveDate", value.ToString("yyyy-MM-dd"));
+          _effectiveDateElement = new XrElement(XmlToolkit.fpml + "effectiveDate", value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
         else
           _effectiveDateElement.AsDate = value;          
       }
