@@ -18,6 +18,23 @@ namespace CYVANO.Converter.Tests
             return dir;
         }
 
+        // Writes a schema with one root element t (the body of xsd:schema) and reads back the description of t.
+        static List<XPathInformationItem> DescribeT(string schemaBody)
+        {
+            var dir = TempDir();
+            var schema = Path.Combine(dir, "t.xml");
+            File.WriteAllText(schema, @"<s xmlns:xsd='http://www.w3.org/2001/XMLSchema'>
+<xsd:schema targetNamespace='http://www.fpml.org/FpML-5/recordkeeping'>
+  <xsd:element name='t' type='T'/>
+" + schemaBody + @"
+</xsd:schema></s>");
+
+            CreateFormat.Create(schema, new List<string> { "t" }, dir);
+
+            using (var f = File.OpenRead(Path.Combine(dir, "Xml", "t.xml")))
+                return (List<XPathInformationItem>)new XmlSerializer(typeof(List<XPathInformationItem>)).Deserialize(f);
+        }
+
         [Fact]
         public void ShippedSchemaGivesTheEmbeddedDescriptionsAndHtmlPages()
         {
@@ -38,23 +55,11 @@ namespace CYVANO.Converter.Tests
         [Fact]
         public void OptionalLeafGetsAColumnIdOnlyWhenMarkedJournal()
         {
-            var dir = TempDir();
-            var schema = Path.Combine(dir, "t.xml");
-            File.WriteAllText(schema, @"<s xmlns:xsd='http://www.w3.org/2001/XMLSchema'>
-<xsd:schema targetNamespace='http://www.fpml.org/FpML-5/recordkeeping'>
-  <xsd:element name='t' type='T'/>
-  <xsd:complexType name='T'><xsd:sequence>
+            var items = DescribeT(@"  <xsd:complexType name='T'><xsd:sequence>
     <xsd:element name='journal' type='xsd:string' minOccurs='0'><xsd:annotation><xsd:appinfo source='JOURNAL'/></xsd:annotation></xsd:element>
     <xsd:element name='optional' type='xsd:string' minOccurs='0'/>
     <xsd:element name='required' type='xsd:string'/>
-  </xsd:sequence></xsd:complexType>
-</xsd:schema></s>");
-
-            CreateFormat.Create(schema, new List<string> { "t" }, dir);
-
-            List<XPathInformationItem> items;
-            using (var f = File.OpenRead(Path.Combine(dir, "Xml", "t.xml")))
-                items = (List<XPathInformationItem>)new XmlSerializer(typeof(List<XPathInformationItem>)).Deserialize(f);
+  </xsd:sequence></xsd:complexType>");
             var ids = items.Where(i => i.xmlPathLen == 2).ToDictionary(i => i.elementName, i => i.id);
             Assert.Equal(new Dictionary<string, int> { { "journal", 1 }, { "optional", -1 }, { "required", 2 } }, ids);
         }
@@ -62,21 +67,9 @@ namespace CYVANO.Converter.Tests
         [Fact]
         public void RefSiteCardinalityStaysOnTheReferencedElementAlone()
         {
-            var dir = TempDir();
-            var schema = Path.Combine(dir, "t.xml");
-            File.WriteAllText(schema, @"<s xmlns:xsd='http://www.w3.org/2001/XMLSchema'>
-<xsd:schema targetNamespace='http://www.fpml.org/FpML-5/recordkeeping'>
-  <xsd:element name='t' type='T'/>
-  <xsd:complexType name='T'><xsd:sequence><xsd:element ref='party' maxOccurs='unbounded'/></xsd:sequence></xsd:complexType>
+            var items = DescribeT(@"  <xsd:complexType name='T'><xsd:sequence><xsd:element ref='party' maxOccurs='unbounded'/></xsd:sequence></xsd:complexType>
   <xsd:element name='party' type='Party'/>
-  <xsd:complexType name='Party'><xsd:sequence><xsd:element name='partyId' type='xsd:string'/></xsd:sequence></xsd:complexType>
-</xsd:schema></s>");
-
-            CreateFormat.Create(schema, new List<string> { "t" }, dir);
-
-            List<XPathInformationItem> items;
-            using (var f = File.OpenRead(Path.Combine(dir, "Xml", "t.xml")))
-                items = (List<XPathInformationItem>)new XmlSerializer(typeof(List<XPathInformationItem>)).Deserialize(f);
+  <xsd:complexType name='Party'><xsd:sequence><xsd:element name='partyId' type='xsd:string'/></xsd:sequence></xsd:complexType>");
             var party = items.First(i => i.elementName == "party").xpathProperty;
             var partyId = items.Single(i => i.elementName == "partyId").xpathProperty;
             Assert.EndsWith("[max=unbounded][type=]", party);
