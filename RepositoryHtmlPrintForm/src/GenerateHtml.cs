@@ -467,15 +467,11 @@ namespace RepositoryHtmlPrintForm
                 transform.Transform(xml.CreateReader(), args, writer);
 
                 //Get the string
-                string result = writer.ToString();
-
-                return result;
+                return writer.ToString();
             }
             catch (Exception e)
             {
-                string Message;
-                Message = e.Message + "\n" + e.StackTrace + e.InnerException;
-                return HtmlEmpty(Message);
+                return HtmlEmpty(e.Message + "\n" + e.StackTrace + e.InnerException);
             }
         }
 

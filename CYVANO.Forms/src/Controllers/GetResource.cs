@@ -11,8 +11,7 @@ namespace CYVANO.Forms.Controllers
 
             using (var sr = new StreamReader(s))
             {
-                var content = sr.ReadToEnd();
-                return content;
+                return sr.ReadToEnd();
             }
         }
 
