@@ -148,22 +148,22 @@ namespace RepositoryHtmlPrintForm
                 case "registeredTrade":
                     //amendment, correction или trade
                     XElement stAmendment = xml.XPathSelectElement("//fpml:amendment", ns);
-                    string SecondAttr = xml.XPathSelectElement("//fpml:trade/node()[2]", ns).Name.LocalName;
-                    string ThirdAttr = "trade";
+                    string productName = xml.XPathSelectElement("//fpml:trade/node()[2]", ns).Name.LocalName;
+                    string messageKind = "trade";
                     //если есть amendment - значит амендмент
                     //иначе если correction = true - значит correction
                     //иначе - trade                    
                     if (stAmendment != null)
                     {
-                        ThirdAttr = "amendment";
+                        messageKind = "amendment";
                     }
                     else if (isCorrection)
                     {
-                        ThirdAttr = "correction";
+                        messageKind = "correction";
                     }
 
                     //формируем имя XSL-файла преобразования
-                    return Path.Combine(XsltFolderPath, String.Format("{0}_{1}.xsl", SecondAttr, ThirdAttr));
+                    return Path.Combine(XsltFolderPath, String.Format("{0}_{1}.xsl", productName, messageKind));
 
                 case "nonpublicExecutionReportRetracted":
                     return Path.Combine(XsltFolderPath, "nonpublicExecutionReportRetracted_response.xsl");
@@ -308,24 +308,24 @@ namespace RepositoryHtmlPrintForm
                     // The product name is taken from the second child of fpml:trade, normally the
                     // element after the trade header. XDocument.Parse drops insignificant
                     // whitespace by default, so text nodes do not shift the position. For example,
-                    // a tradeHeader followed by swap gives SecondAttr "swap", which becomes
+                    // a tradeHeader followed by swap gives productName "swap", which becomes
                     // "swap_trade.xsl", "swap_correction.xsl" or "swap_amendment.xsl".
-                    string SecondAttr = xml.XPathSelectElement("//fpml:trade/node()[2]", ns).Name.LocalName;
-                    string ThirdAttr = "trade";
+                    string productName = xml.XPathSelectElement("//fpml:trade/node()[2]", ns).Name.LocalName;
+                    string messageKind = "trade";
                     //если есть amendment - значит амендмент
                     //иначе если correction = true - значит correction
                     //иначе - trade                    
                     if (stAmendment != null)
                     {
-                        ThirdAttr = "amendment";
+                        messageKind = "amendment";
                     }
                     else if (isCorrection)
                     {
-                        ThirdAttr = "correction";
+                        messageKind = "correction";
                     }
 
                     //формируем имя XSL-файла преобразования
-                    xsltFileName = String.Format("{0}_{1}.xsl", SecondAttr, ThirdAttr);
+                    xsltFileName = String.Format("{0}_{1}.xsl", productName, messageKind);
                     break;
 
                 case "nonpublicExecutionReportRetracted":
