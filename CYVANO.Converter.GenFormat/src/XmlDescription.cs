@@ -50,8 +50,8 @@ namespace CYVANO.Converter.GenFormat
             {
                 try
                 {
-                    XmlSerializer Serkalize = new XmlSerializer(typeof(List<XPathInformationItem>));
-                    Serkalize.Serialize(fStream, XmlItems);
+                    XmlSerializer serializer = new XmlSerializer(typeof(List<XPathInformationItem>));
+                    serializer.Serialize(fStream, XmlItems);
                     result = true;
                 }
                 catch (Exception err)
