@@ -68,9 +68,7 @@ namespace CYVANO.Converter.GenFormat
             _xsd_Skiping.Add("rtsotc:signedDocument/rtsotc:document/rtsotc:template");
             _xsd_Skiping.Add("rtsotc:signedDocument/rtsotc:document/rtsotc:masterAgreement");
 
-            var xpathesDocumentsForTrades = BuildXPathes.Build(schema, ns, "//xsd:schema/xsd:element[@name='" + product + "']", _nameSpaces_Prefixes, _xsd_Skiping);
-
-            return xpathesDocumentsForTrades;
+            return BuildXPathes.Build(schema, ns, "//xsd:schema/xsd:element[@name='" + product + "']", _nameSpaces_Prefixes, _xsd_Skiping);
         }  
 
 
@@ -95,14 +93,12 @@ namespace CYVANO.Converter.GenFormat
         /// Create removes the first item from the list it is given, so the caller's FullXmlItems
         /// loses its root entry. The list must not be empty, or indexing the first item throws.
         /// </summary>
-        public static HtmlDocument Create(List<XPathFullInformationItem> _xpathList, string _lang)
+        public static HtmlDocument Create(List<XPathFullInformationItem> xpathList, string _lang)
         {
-            var xpathList = _xpathList;
             lang = _lang;
 
             string title = CYVANO.Converter.GenFormat.Html.Constants.TitleRepository(lang);
-            HtmlDocument htmldoc = null;
-            htmldoc = new HtmlDocument(title);
+            HtmlDocument htmldoc = new HtmlDocument(title);
             htmldoc.HeadRoot.Add(new XElement("link",
                                                 new XAttribute("rel", "stylesheet"),
                                                 new XAttribute("href", "jstree/themes/default/style.min.css")));
@@ -352,13 +348,12 @@ namespace CYVANO.Converter.GenFormat
                 xpathList.Remove(child);
             }
 
-            var res = childs;
-            return res;
+            return childs;
         }
 
         private static string Styles()
         {
-            var css =
+            return
                 @"         
                             
                          html, body {height:100%; width:100%;  margin: 0; padding: 0;  }   
@@ -442,10 +437,6 @@ namespace CYVANO.Converter.GenFormat
                             }
 
                 ";
-
-
-
-            return css;
         }
 
     }
