@@ -280,7 +280,7 @@ namespace CYVANO.Converter.GenFormat
                                 new XAttribute("class", "divhide"),
                                 new XElement("div", new XElement("b", CreateTag_a(info.title.GetDoc(lang), "name", info.xpathXsd))),
                                 new XElement("p", info.spec.GetDoc(lang)),
-                                 CreateEnumeratitonTable(info),
+                                 CreateEnumerationTable(info),
                                 new XElement("div", new XAttribute("class", "divdev"),
                                     new XElement("i", CYVANO.Converter.GenFormat.Html.Constants.DevelopersInfo(lang)),
                                     new XElement("p", "minOccurs: " + info.minOccurs),
@@ -295,7 +295,7 @@ namespace CYVANO.Converter.GenFormat
         /// Returns null when there are no enumerations; XElement ignores null content, so no table
         /// is output.
         /// </summary>
-        private static XElement CreateEnumeratitonTable(XPathFullInformationItem info)
+        private static XElement CreateEnumerationTable(XPathFullInformationItem info)
         {
             if (info.enumsList == null)
                 return null;
