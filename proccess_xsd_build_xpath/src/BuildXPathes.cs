@@ -171,9 +171,7 @@ namespace proccess_xsd_build_xpath
             // Uses the namespace of the enclosing schema document as the element namespace. This
             // assumes every element belongs to its schema's targetNamespace.
             string elementNs = node.SelectSingleNode("ancestor::xsd:schema/@targetNamespace", nsmanager).Value;
-            string localName = node.Name;
-            
-            switch (localName)
+            switch (node.Name)
             {
                 case "xsd:extension":
                     var extBase = node.SelectSingleNode("@base");
