@@ -9,7 +9,7 @@ namespace CYVANO.Gateway.Data.ConfigDb.Migrations
     using FluentMigrator;
 
     [Migration(2016, 06, 28, 1)]
-    public class UpdateUsersTable_201604190101 : Migration
+    public class UpdateUsersTable_201606280101 : Migration
     {
         /// <summary>
         /// Runs raw SQL on the migration's own connection and transaction so the changes commit or
