@@ -18,7 +18,7 @@ namespace CYVANO.Gateway.Data.ConfigDb.Migrations
         public override void Up() 
         {
             Execute.WithConnection(
-                (conn, tran) => UpdatetData(conn, tran));
+                (conn, tran) => UpdateData(conn, tran));
 
         }
 
@@ -26,7 +26,7 @@ namespace CYVANO.Gateway.Data.ConfigDb.Migrations
         {
         }
 
-        void UpdatetData(IDbConnection conn, IDbTransaction tran)
+        void UpdateData(IDbConnection conn, IDbTransaction tran)
         {
             // Stays 0 when Users is empty or Max returns NULL, which ends the method below.
             var userId = 0;
