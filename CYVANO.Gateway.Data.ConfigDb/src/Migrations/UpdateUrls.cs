@@ -14,9 +14,9 @@ namespace CYVANO.Gateway.Data.ConfigDb.Migrations
         /// </summary>
         public override void Up()
         {
-            var applicationTable = new TableMetadata<ServiceUrl>();
+            var serviceUrlTable = new TableMetadata<ServiceUrl>();
 
-            Update.Table(applicationTable.Name)
+            Update.Table(serviceUrlTable.Name)
                 .Set(new { Url = "https://service.example", UrlType = "R" }).Where(new { Url = "http://service.example", UrlType = "R" });
 
         }
