@@ -6,7 +6,7 @@ namespace CYVANO.Gateway.Data.ConfigDb.Migrations
     using FluentMigrator;
 
     [Migration(2016, 03, 24, 1)]
-    public class UpdateAplicationTable_20160324 : Migration
+    public class UpdateApplicationTable_20160324 : Migration
     {
         /// <summary>
         /// Adds the draft folder path with the same length, required flag and empty default as the

@@ -9,7 +9,7 @@ namespace CYVANO.Gateway.Data.ConfigDb.Migrations
     /// добавлена обязательность добавления папок для связи
     /// </summary>
     [Migration(2016, 03, 21, 1)]
-    public class UpdateAplicationTable_20160321 : Migration
+    public class UpdateApplicationTable_20160321 : Migration
     {
         /// <summary>
         /// Adds four folder paths to Application, each up to 1000 characters and required.
