@@ -87,30 +87,23 @@ namespace CYVANO.Gateway.Data.ConfigDb.Migrations
             }
 
             // Relations
-            var applicationTable2 = new TableMetadata<Application>();
-            var serviceUrlTable2 = new TableMetadata<ServiceUrl>();
-
             // Foreign keys are created without an existence check, unlike the tables, so they
             // assume this migration is applied once per database.
             Create.ForeignKey(Application.FK_Application_ServiceUrl)
-               .FromTable(applicationTable2.Name).ForeignColumn(applicationTable2.Column(_ => _.ServiceUrlId))
-               .ToTable(serviceUrlTable2.Name).PrimaryColumn(serviceUrlTable2.Column(_ => _.Id));
-
-            var applicationTable4 = new TableMetadata<Application>();
-            var userTable4 = new TableMetadata<User>();
+               .FromTable(applicationTable.Name).ForeignColumn(applicationTable.Column(_ => _.ServiceUrlId))
+               .ToTable(serviceUrlTable.Name).PrimaryColumn(serviceUrlTable.Column(_ => _.Id));
 
             // UserId is nullable in the mapping, so an Application row may have no user while the
             // key still holds.
             Create.ForeignKey(Application.FK_Application_User)
-                .FromTable(applicationTable4.Name).ForeignColumn(applicationTable4.Column(_ => _.UserId))
-                .ToTable(userTable4.Name).PrimaryColumn(userTable4.Column(_ => _.Id));
+                .FromTable(applicationTable.Name).ForeignColumn(applicationTable.Column(_ => _.UserId))
+                .ToTable(userTable.Name).PrimaryColumn(userTable.Column(_ => _.Id));
 
-            var serviceUrlTable3 = new TableMetadata<ServiceUrl>();
             // Three seed rows, one per ServiceUrlType code: R, T and D match the MapValue codes in
             // ServiceUrlType.
-            Insert.IntoTable(serviceUrlTable3.Name).Row(new { Url = "http://service.example", UrlType = "R" });
-            Insert.IntoTable(serviceUrlTable3.Name).Row(new { Url = "http://test.service.example", UrlType = "T" });
-            Insert.IntoTable(serviceUrlTable3.Name).Row(new { Url = "http://dev.service.example", UrlType = "D" });
+            Insert.IntoTable(serviceUrlTable.Name).Row(new { Url = "http://service.example", UrlType = "R" });
+            Insert.IntoTable(serviceUrlTable.Name).Row(new { Url = "http://test.service.example", UrlType = "T" });
+            Insert.IntoTable(serviceUrlTable.Name).Row(new { Url = "http://dev.service.example", UrlType = "D" });
         }
 
         /// <summary>
