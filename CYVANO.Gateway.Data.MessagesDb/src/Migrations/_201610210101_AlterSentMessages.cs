@@ -4,12 +4,11 @@ using FluentMigrator;
 namespace CYVANO.Gateway.Data.MessagesDb.Migrations
 {
     [Migration(2016, 10, 21, 1, 1, TransactionBehavior.Default)]
-    public class _201610210101_AlterReceivedMessages : Migration
+    public class _201610210101_AlterSentMessages : Migration
     {
         public override void Up()
         {
             {
-                // The class name says ReceivedMessages, but UTI is added to SentMessages.
                 var table = new TableMetadata<SentMessage>();
 
                 {
