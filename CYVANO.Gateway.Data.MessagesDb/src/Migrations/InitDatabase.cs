@@ -159,7 +159,7 @@ namespace CYVANO.Gateway.Data.MessagesDb.Migrations
                 var toTable = new TableMetadata<ReceivedMessage>();
                 // Unlike the tables, keys and indexes are not checked for existence, so this
                 // migration fails on a database that already has them.
-                Create.ForeignKey("FK_Sent_To_Received_Message")
+                Create.ForeignKey(SentMessage.FK_Sent_To_Received_Message)
                     .FromTable(fromTable.Name)
                     .ForeignColumn(fromTable.Column(_ => _.ReceivedMessageId))
                     .ToTable(toTable.Name)
@@ -171,7 +171,7 @@ namespace CYVANO.Gateway.Data.MessagesDb.Migrations
                 // linked pair cannot be deleted while either reference is set.
                 var fromTable = new TableMetadata<ReceivedMessage>();
                 var toTable = new TableMetadata<SentMessage>();
-                Create.ForeignKey("FK_Received_To_Sent_Message")
+                Create.ForeignKey(ReceivedMessage.FK_Received_To_Sent_Message)
                     .FromTable(fromTable.Name)
                     .ForeignColumn(fromTable.Column(_ => _.SentMessageId))
                     .ToTable(toTable.Name)
@@ -182,14 +182,14 @@ namespace CYVANO.Gateway.Data.MessagesDb.Migrations
                 var table = new TableMetadata<SentMessage>();
                 // Lookups by RepositoryId use this index; the name must match
                 // SentMessage.IX_SentMessage_RepositoryId.
-                Create.Index("IX_SentMessage_RepositoryId")
+                Create.Index(SentMessage.IX_SentMessage_RepositoryId)
                     .OnTable(table.Name)
                     .OnColumn(table.Column(_ => _.RepositoryId));
             }
 
             {
                 var table = new TableMetadata<ReceivedMessage>();
-                Create.Index("IX_ReceivedMessage_RepositoryId")
+                Create.Index(ReceivedMessage.IX_ReceivedMessage_RepositoryId)
                     .OnTable(table.Name)
                     .OnColumn(table.Column(_ => _.RepositoryId));
             }
