@@ -58,7 +58,7 @@ namespace CYVANO.Converter.GenFormat
         /// </summary>
         private static List<XPathInformation> GetXPath(XmlDocument schema, string product, string ns)
         {
-            var _nameSpaces_Prefixes = new List<string>();
+            var substitutionProducts = new List<string>();
 
             // Paths that start with these prefixes are passed to BuildXPathes as ones to skip. The
             // nested basket entry keeps a basket inside a basket constituent from being walked
@@ -68,7 +68,7 @@ namespace CYVANO.Converter.GenFormat
             _xsd_Skiping.Add("rtsotc:signedDocument/rtsotc:document/rtsotc:template");
             _xsd_Skiping.Add("rtsotc:signedDocument/rtsotc:document/rtsotc:masterAgreement");
 
-            return BuildXPathes.Build(schema, ns, "//xsd:schema/xsd:element[@name='" + product + "']", _nameSpaces_Prefixes, _xsd_Skiping);
+            return BuildXPathes.Build(schema, ns, "//xsd:schema/xsd:element[@name='" + product + "']", substitutionProducts, _xsd_Skiping);
         }  
 
 
