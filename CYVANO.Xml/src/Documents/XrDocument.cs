@@ -85,9 +85,9 @@ namespace CYVANO.Xml.Documents
         /// A null array yields an empty XDocument with the active schema version, unlike the string
         /// constructor which leaves XDoc null.
         /// </summary>
-        protected XrDocument(byte[] dataData = null)
+        protected XrDocument(byte[] data = null)
         {
-            if (dataData == null)
+            if (data == null)
             {
                 this.XDoc = new XDocument();
                 this.SchemaVersion = XmlSchemaConfiguration.Current.ActiveVersion;
@@ -96,7 +96,7 @@ namespace CYVANO.Xml.Documents
 
             try
             {
-                using (var stream = new MemoryStream(dataData))
+                using (var stream = new MemoryStream(data))
                 {
                     this.XDoc = XDocument.Load(stream);
                 }

@@ -604,8 +604,8 @@ namespace CYVANO.Xml.Documents.Messages
             Initialize();
         }
 
-        public XrInMasterAgreementAmendment(byte[] xml)
-            : base(xml)
+        public XrInMasterAgreementAmendment(byte[] data)
+            : base(data)
         {
             Initialize();
         }

@@ -22,8 +22,8 @@ namespace CYVANO.Xml.Documents.Messages
             Initialize();
         }
 
-        public XrInMasterAgreementTermination(byte[] xml)
-            : base(xml)
+        public XrInMasterAgreementTermination(byte[] data)
+            : base(data)
         {
             Initialize();
         }

@@ -34,7 +34,7 @@ namespace CYVANO.Xml.Documents.Messages
       CreationTimestamp = creationDateTime;
     }
 
-    public XrMessage(byte[] dataData) : base(dataData)
+    public XrMessage(byte[] data) : base(data)
     {
       Initialize();
     }

@@ -16,7 +16,7 @@ namespace CYVANO.Xml.Documents.Messages
             Initialize();
         }
 
-        public XrOutAcknowledgement(byte[] dataData) : base(dataData)
+        public XrOutAcknowledgement(byte[] data) : base(data)
         {
             Initialize();
         }

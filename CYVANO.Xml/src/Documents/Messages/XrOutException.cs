@@ -18,7 +18,7 @@ namespace CYVANO.Xml.Documents.Messages
             Initialize();
         }
 
-        public XrOutException(byte[] dataData): base(dataData)
+        public XrOutException(byte[] data): base(data)
         {
             Initialize();
         }

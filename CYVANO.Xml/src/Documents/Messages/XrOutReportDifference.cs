@@ -15,7 +15,7 @@ namespace CYVANO.Xml.Documents.Messages
             Initialize();
         }
 
-        public XrOutReportDifference(byte[] dataData):base(dataData)
+        public XrOutReportDifference(byte[] data):base(data)
         {
             Initialize();
         }

@@ -15,7 +15,7 @@ namespace CYVANO.Xml.Documents.Messages
         {
         }
 
-        protected XrOutgoingMessage(byte[] dataData) : base(dataData)
+        protected XrOutgoingMessage(byte[] data) : base(data)
         {
         }
 
