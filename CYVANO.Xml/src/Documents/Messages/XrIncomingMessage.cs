@@ -99,9 +99,9 @@ namespace CYVANO.Xml.Documents.Messages
                 .ToDictionary(i => i.XPath, i => i);
 
             // Parties present in both messages under the same XPath are compared field by field.
-            string[] thisOtherUniqueXpaths = thisParties.Keys.Intersect(otherParties.Keys).ToArray();
+            string[] commonXpaths = thisParties.Keys.Intersect(otherParties.Keys).ToArray();
 
-            foreach (string xPathKey in thisOtherUniqueXpaths)
+            foreach (string xPathKey in commonXpaths)
             {
                 XrElementComparisonResult xrElementComparisonResult =thisParties[xPathKey].CompareTo(otherParties[xPathKey]);
                 if (!xrElementComparisonResult.AreEqual)
@@ -114,7 +114,7 @@ namespace CYVANO.Xml.Documents.Messages
             // other; for example, three parties against two sharing two XPaths gives one unmatched
             // party.
             if ((thisParties.Count != otherParties.Count)||
-                (thisParties.Count != thisOtherUniqueXpaths.Count()))
+                (thisParties.Count != commonXpaths.Count()))
             {
                 IEnumerable<string> thisUniqueXpaths = thisParties.Keys.Except(otherParties.Keys);
                 IEnumerable<string> otherUniqueXpaths = otherParties.Keys.Except(thisParties.Keys);
@@ -125,14 +125,14 @@ namespace CYVANO.Xml.Documents.Messages
                         foreach (string uniquePath in uniquePaths)
                         {
                             XrParty uniqueElement = elements[uniquePath];
-                            XrXpathComparisonResult hotColdComparisonResult =
+                            XrXpathComparisonResult unmatchedPartyResult =
                                 new XrXpathComparisonResult(uniquePath, ReconciliationType.Mandatory);
                             // An unmatched party is reported by its Id, PartyId and PartyName on
                             // its own side, leaving the other side's value list empty.
-                            containerSelector(hotColdComparisonResult).Add(uniqueElement.Id);
-                            containerSelector(hotColdComparisonResult).Add(uniqueElement.PartyId);
-                            containerSelector(hotColdComparisonResult).Add(uniqueElement.PartyName);
-                            comparisonResults.Add(hotColdComparisonResult);
+                            containerSelector(unmatchedPartyResult).Add(uniqueElement.Id);
+                            containerSelector(unmatchedPartyResult).Add(uniqueElement.PartyId);
+                            containerSelector(unmatchedPartyResult).Add(uniqueElement.PartyName);
+                            comparisonResults.Add(unmatchedPartyResult);
                         }
                     };
 

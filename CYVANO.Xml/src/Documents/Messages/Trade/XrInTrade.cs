@@ -303,8 +303,8 @@ namespace CYVANO.Xml.Documents.Messages.Trade
 
       if (Collateral != null && other.Collateral != null)
       {
-        var prodComp1 = new XrElementComparer(Collateral, other.Collateral);
-        matchingResult.AddXpathComparisonResults(prodComp1.Compare());
+        var collateralComp = new XrElementComparer(Collateral, other.Collateral);
+        matchingResult.AddXpathComparisonResults(collateralComp.Compare());
       }
       else if ((Collateral != null) || (other.Collateral != null))
         matchingResult.AddMandatoryElementsDifference
