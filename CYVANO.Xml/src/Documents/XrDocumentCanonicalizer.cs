@@ -209,8 +209,7 @@ namespace CYVANO.Xml.Documents
             }
 
             var canonicalXml = CanonicalizeXml(xml, canonicalizerAlgorithm);
-            var hash = hashAlgorithm.ComputeHash(canonicalXml);
-            return hash;
+            return hashAlgorithm.ComputeHash(canonicalXml);
         }
 
         /// <summary>
@@ -229,8 +228,7 @@ namespace CYVANO.Xml.Documents
                 throw new ArgumentNullException("hashAlgorithm");
             }
 
-            var hash = hashAlgorithm.ComputeHash(canonicalXml);
-            return hash;
+            return hashAlgorithm.ComputeHash(canonicalXml);
         }
 
 		/// <summary>

@@ -585,15 +585,14 @@ namespace CYVANO.Xml.Documents
 
 		private void ExtractValueElementsIntoDictionary(XrElement element, Dictionary<string, List<XrElement>> container)
 		{
-			var foo = element;
-			if (!foo.HasChildren)
+			if (!element.HasChildren)
 			{
 				// Only leaf elements are collected. Parent elements are walked but never stored,
 				// so only leaf values take part in a comparison.
-				PutElementInContainer(foo, container);
+				PutElementInContainer(element, container);
 				return;
 			}
-			if (foo.HasChildren)
+			if (element.HasChildren)
 			{
 				foreach (var child in element.XElement.Elements())
 				{
@@ -627,8 +626,7 @@ namespace CYVANO.Xml.Documents
 			var annotations = a.Items;
 			if (annotations == null) return null;
 			// The source must match exactly, and only the first appinfo with that source is used.
-			var appInfo = annotations.OfType<XmlSchemaAppInfo>().FirstOrDefault(i => i.Source == source);
-			return appInfo;
+			return annotations.OfType<XmlSchemaAppInfo>().FirstOrDefault(i => i.Source == source);
 		}
 
 

@@ -97,12 +97,10 @@ namespace CYVANO.Xml.Documents.Messages
         /// </summary>
         private XElement CreateDifferenceElement(string differenceSeverity, XrXpathComparisonResult difference)
         {
-            var tmp = new XElement(XmlToolkit.rtsrep + "difference", new XElement(XmlToolkit.rtsrep + "differenceType", "Value"),
+            return new XElement(XmlToolkit.rtsrep + "difference", new XElement(XmlToolkit.rtsrep + "differenceType", "Value"),
                 new XElement(XmlToolkit.rtsrep + "differenceSeverity", differenceSeverity), 
                 new XElement(XmlToolkit.rtsrep + "element", difference.XPath),
                 new XElement(XmlToolkit.rtsrep + "message", ""));
-
-            return tmp;
         }
 
         /// <summary>
@@ -110,13 +108,11 @@ namespace CYVANO.Xml.Documents.Messages
         /// </summary>
         private XElement CreateDifferenceElement(string differenceSeverity, string difference)
         {
-            var tmp = new XElement(XmlToolkit.rtsrep + "difference",
+            return new XElement(XmlToolkit.rtsrep + "difference",
                 new XElement(XmlToolkit.rtsrep + "differenceType", "Value"),
                 new XElement(XmlToolkit.rtsrep + "differenceSeverity", differenceSeverity),
                 new XElement(XmlToolkit.rtsrep + "element", difference),
                 new XElement(XmlToolkit.rtsrep + "message", difference));
-
-            return tmp;
         }
     }
 }

@@ -495,7 +495,6 @@ namespace CYVANO.Xml.Documents.Messages.Trade
     {
       var errors = new List<XrValidationError>();
 
-      var sentBy = SentBy;
       var reportedParty = ReportedParty(context);
 
       if (reportedParty == null)
