@@ -223,7 +223,7 @@ namespace CYVANO.Xml.Documents
             // on a plain XrDocument fails here.
             foreach (var root in this.ReconcilingRoots)
             {
-                this.SortElementByReconciliationType((XElement)root, ReconciliationType.Mandatory);
+                this.SortElementByReconciliationType(root, ReconciliationType.Mandatory);
             }
         }
 
@@ -375,7 +375,7 @@ namespace CYVANO.Xml.Documents
                         var xAttribute = it.Current.UnderlyingObject as XAttribute;
                         if (xAttribute != null)
                         {
-                            list.Add((XrElement)xAttribute.Parent);
+                            list.Add(xAttribute.Parent);
                         }
                     }
                 }

@@ -975,12 +975,12 @@ namespace CYVANO.Xml.Documents
 		public static XrElement fpml(XrElement parent, string localName, string xpath = "", bool insertAtFirstPlace = false)
 		{
 			// Without a parent, this gives a new element that is not attached to any tree.
-			return parent?.GetOrAddFpmlChildElement(localName, xpath, insertAtFirstPlace) ?? (XrElement)fpml(localName);
+			return parent?.GetOrAddFpmlChildElement(localName, xpath, insertAtFirstPlace) ?? fpml(localName);
 		}
 
         public static XrElement rtsrep(XrElement parent, string localName, string xpath = "", bool insertAtFirstPlace = false)
         {
-            return parent?.GetOrAddRtsChildElement(localName, xpath, insertAtFirstPlace) ?? (XrElement)rtsrep(localName);
+            return parent?.GetOrAddRtsChildElement(localName, xpath, insertAtFirstPlace) ?? rtsrep(localName);
         }
 
         public static XElement rtsrep(string elementLocalName, params object[] value)

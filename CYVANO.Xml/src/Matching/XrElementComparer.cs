@@ -97,7 +97,7 @@ namespace CYVANO.Xml.Matching
             {
 
                 result.Append(new XrElementComparisonResult(
-                    new XrXpathComparisonResult((string)_xpath, parentReconciliationType)
+                    new XrXpathComparisonResult(_xpath, parentReconciliationType)
                     {
                         FirstMessageValues = ConvertElementsToStrings(selectedSet1),
                         SecondMessageValues = ConvertElementsToStrings(selectedSet2)                      

@@ -31,7 +31,7 @@ namespace CYVANO.Xml.Documents.BasicElements
     private void Initialize()
     {
       // The id attribute lives on the party element itself.
-      _idElement = (XrElement)XElement;
+      _idElement = XElement;
 
       _partyIdElements = SelectElements("fpml:partyId")?.Select(i => new XrPartyId (i))?.ToList() ?? new List<XrPartyId>();
     }

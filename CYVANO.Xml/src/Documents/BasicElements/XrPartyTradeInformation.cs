@@ -58,7 +58,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 // The non-short-circuit & is harmless here, since both operands are plain bools.
                 if (_hrefElement == null & create)
                 {
-                    _hrefElement = (XrElement) fpml("partyReference");
+                    _hrefElement = fpml("partyReference");
                     _hrefElement.SetAttributeValue("href", "");
                     AddChildFirst(_hrefElement);
                 }
@@ -84,7 +84,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _settlementTypeElement = this["fpml:category[@categoryScheme='http://www.fpml.ru/repository/trade-settlement-type']"];
                 if (_settlementTypeElement == null & create)
                 {
-                    _settlementTypeElement = (XrElement) fpml("category");
+                    _settlementTypeElement = fpml("category");
                     _settlementTypeElement.SetAttributeValue("categoryScheme", "http://www.fpml.ru/repository/trade-settlement-type");
                     AddChildAfter(_settlementTypeElement, "fpml:partyReference");
                 }
@@ -105,7 +105,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _settlementMethodElement = this["fpml:category[@categoryScheme='http://www.fpml.ru/repository/trade-settlement-method']"];
                 if (_settlementMethodElement == null & create)
                 {
-                    _settlementMethodElement = (XrElement) fpml("category");
+                    _settlementMethodElement = fpml("category");
                     _settlementMethodElement.SetAttributeValue("categoryScheme", "http://www.fpml.ru/repository/trade-settlement-method");
                     // Both categories are inserted right after partyReference, so whichever is
                     // created later comes before the earlier one.
@@ -128,7 +128,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _executionDateTimeElement = this["fpml:executionDateTime"];
                 if (_executionDateTimeElement == null & create)
                 {
-                    _executionDateTimeElement = (XrElement) fpml("executionDateTime");
+                    _executionDateTimeElement = fpml("executionDateTime");
                     AddChildAfter(_executionDateTimeElement, "fpml:category");
                 }
             }
@@ -217,7 +217,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _collateralizationTypeElement = this["fpml:collateralizationType"];
                 if (_collateralizationTypeElement == null & create)
                 {
-                    _collateralizationTypeElement = (XrElement) fpml("collateralizationType");
+                    _collateralizationTypeElement = fpml("collateralizationType");
                     AddChildAfter(_collateralizationTypeElement, "fpml:timestamps");
                 }
             }
@@ -237,7 +237,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _collateralPortfolioElement = this["fpml:collateralPortfolio"];
                 if (_collateralPortfolioElement == null & create)
                 {
-                    _collateralPortfolioElement = (XrElement) fpml("collateralPortfolio");
+                    _collateralPortfolioElement = fpml("collateralPortfolio");
                     AddChildAfter(_collateralPortfolioElement, "fpml:collateralizationType");
                 }
             }

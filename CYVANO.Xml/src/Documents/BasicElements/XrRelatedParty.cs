@@ -37,7 +37,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _hrefElement = this["fpml:partyReference"];
                 if (_hrefElement == null & create)
                 {
-                    _hrefElement = (XrElement) fpml("partyReference");
+                    _hrefElement = fpml("partyReference");
                     AddChildFirst(_hrefElement);
                 }
             }
@@ -57,7 +57,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _roleElement = this["fpml:role"];
                 if (_roleElement == null & create)
                 {
-                    _roleElement = (XrElement) fpml("role");
+                    _roleElement = fpml("role");
                     AddChildAfter(_roleElement, "fpml:partyReference");
                 }
             }
@@ -77,7 +77,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _typeElement = this["fpml:type"];
                 if (_typeElement == null & create)
                 {
-                    _typeElement = (XrElement) fpml("type");
+                    _typeElement = fpml("type");
                     AddChildAfter(_typeElement, "fpml:role");
                 }
             }

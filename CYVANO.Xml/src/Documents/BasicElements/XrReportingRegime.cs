@@ -27,7 +27,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _nameElement = this["fpml:name"];
                 if (_nameElement == null & create)
                 {
-                    _nameElement = (XrElement) fpml("name");
+                    _nameElement = fpml("name");
                     AddChildFirst(_nameElement);
                 }
             }
@@ -50,7 +50,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _mandatorilyClearableElement = this["fpml:mandatorilyClearable"];
                 if (_mandatorilyClearableElement == null & create)
                 {
-                    _mandatorilyClearableElement = (XrElement) fpml("mandatorilyClearable");
+                    _mandatorilyClearableElement = fpml("mandatorilyClearable");
                     AddChildAfter(_mandatorilyClearableElement, "fpml:name");
                 }
             }

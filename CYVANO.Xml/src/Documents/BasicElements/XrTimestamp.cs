@@ -47,7 +47,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _typeElement = this["fpml:type"];
                 if (_typeElement == null & create)
                 {
-                    _typeElement = (XrElement) fpml("type");
+                    _typeElement = fpml("type");
                     AddChildLast(_typeElement);
                 }
             }
@@ -72,7 +72,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 _valueElement = this["fpml:value"];
                 if (_valueElement == null & create)
                 {
-                    _valueElement = (XrElement) fpml("value");
+                    _valueElement = fpml("value");
                     // The anchor is fpml:name, but a timestamp has only type and value, so
                     // placement rests on the base class's handling of a missing anchor.
                     AddChildAfter(_valueElement, "fpml:name");

@@ -43,7 +43,7 @@ namespace CYVANO.Xml.Documents.BasicElements
                 XElement.XPathSelectElement("fpml:cleared", XmlToolkit.NamespaceManager);
                 if (_clearedElement == null & create)
                 {
-                    _clearedElement = (XrElement) fpml("cleared");
+                    _clearedElement = fpml("cleared");
                     AddChildFirst(_clearedElement);
                 }
             }

@@ -73,7 +73,7 @@ namespace CYVANO.Xml.Documents.Messages
                 // setters do not do; their new elements only reach the XML through GetPayload.
                 if (_executionStatusReportIdElement == null)
                 {
-                    _executionStatusReportIdElement = (XrElement)rtsrep("executionStatusReportId", value);
+                    _executionStatusReportIdElement = rtsrep("executionStatusReportId", value);
                     Rebuild();
                     BuildXDoc();
                 }
@@ -91,7 +91,7 @@ namespace CYVANO.Xml.Documents.Messages
             {
                 if (_tradeIdElement == null)
                 {
-                    _tradeIdElement = (XrElement)rtsrep("tradeId", value);
+                    _tradeIdElement = rtsrep("tradeId", value);
                 }
                 else
                 {
@@ -111,7 +111,7 @@ namespace CYVANO.Xml.Documents.Messages
                 {
                     // A new date element is written as yyyy-MM-dd, e.g. 2024-03-05, with no time
                     // part.
-                    _statusDateElement = (XrElement)rtsrep("statusDate", value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+                    _statusDateElement = rtsrep("statusDate", value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 }
                 else
                 {
@@ -127,7 +127,7 @@ namespace CYVANO.Xml.Documents.Messages
             {
                 if (_statusElement == null)
                 {
-                    _statusElement = (XrElement)rtsrep("tradeObligationStatus", value);
+                    _statusElement = rtsrep("tradeObligationStatus", value);
                 }
                 else
                 {

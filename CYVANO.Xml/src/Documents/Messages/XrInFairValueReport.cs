@@ -49,7 +49,7 @@ namespace CYVANO.Xml.Documents.Messages
         {
             // Cached after the first read; a missing report becomes a new empty element, so the
             // getter never returns null.
-            get { return _fairValueReportElement ?? (_fairValueReportElement = this["//rtsrep:fairValueReport"] ?? (XrElement)rtsrep("fairValueReport")); }
+            get { return _fairValueReportElement ?? (_fairValueReportElement = this["//rtsrep:fairValueReport"] ?? rtsrep("fairValueReport")); }
             set { _fairValueReportElement = value; }
         }
 
@@ -68,7 +68,7 @@ namespace CYVANO.Xml.Documents.Messages
                 // bools.
                 if (_fairValueReportIdElement == null & create)
                 {
-                    _fairValueReportIdElement = (XrElement)rtsrep("fairValueReportId");
+                    _fairValueReportIdElement = rtsrep("fairValueReportId");
                     // The id is placed first so that tradeId, which goes after it, keeps the
                     // schema order.
                     FairValueReport.AddChildFirst(_fairValueReportIdElement);
@@ -91,7 +91,7 @@ namespace CYVANO.Xml.Documents.Messages
                 _tradeIdElement = FairValueReport["rtsrep:tradeId"];
                 if (_tradeIdElement == null & create)
                 {
-                    _tradeIdElement = (XrElement)rtsrep("tradeId");
+                    _tradeIdElement = rtsrep("tradeId");
                     // The tradeId goes after fairValueReportId, so setting FairValueReportId first
                     // keeps the order.
                     FairValueReport.AddChildAfter(_tradeIdElement, "rtsrep:fairValueReportId");
@@ -116,7 +116,7 @@ namespace CYVANO.Xml.Documents.Messages
                 _onBehalfOfElement = this["//fpml:onBehalfOf/fpml:partyReference"];
                 if (_onBehalfOfElement == null & create)
                 {
-                    _onBehalfOfElement = (XrElement)fpml("partyReference");
+                    _onBehalfOfElement = fpml("partyReference");
                 }
             }
 
@@ -136,7 +136,7 @@ namespace CYVANO.Xml.Documents.Messages
                 _isCorrectionElement = this["//fpml:isCorrection"];
                 if (_isCorrectionElement == null & create)
                 {
-                    _isCorrectionElement = (XrElement)fpml("isCorrection");
+                    _isCorrectionElement = fpml("isCorrection");
                 }
             }
 

@@ -41,7 +41,7 @@ namespace CYVANO.Xml.Documents.Messages
 
         public XrElement MarginAmountReport
         {
-            get { return _marginAmountReportElement ?? (_marginAmountReportElement = this["//rtsrep:marginAmountReport"] ?? (XrElement)rtsrep("marginAmountReport")); }
+            get { return _marginAmountReportElement ?? (_marginAmountReportElement = this["//rtsrep:marginAmountReport"] ?? rtsrep("marginAmountReport")); }
             set { _marginAmountReportElement = value; }
         }
 
@@ -58,7 +58,7 @@ namespace CYVANO.Xml.Documents.Messages
                 _isCorrectionElement = this["//fpml:isCorrection"];
                 if (_isCorrectionElement == null & create)
                 {
-                    _isCorrectionElement = (XrElement)fpml("isCorrection");
+                    _isCorrectionElement = fpml("isCorrection");
                 }
             }
 
@@ -80,7 +80,7 @@ namespace CYVANO.Xml.Documents.Messages
                 _portfolioOwnerElement = MarginAmountReport["rtsrep:portfolioOwnerReference"];
                 if (_portfolioOwnerElement == null & create)
                 {
-                    _portfolioOwnerElement = (XrElement)rtsrep("portfolioOwnerReference");
+                    _portfolioOwnerElement = rtsrep("portfolioOwnerReference");
                     // The owner goes right after the report id, and the collateral portfolio
                     // after the owner.
                     MarginAmountReport.AddChildAfter(_portfolioOwnerElement, "rtsrep:marginAmountReportId");
@@ -103,7 +103,7 @@ namespace CYVANO.Xml.Documents.Messages
                 _marginAmountReportIdElement = MarginAmountReport["rtsrep:marginAmountReportId"];
                 if (_marginAmountReportIdElement == null & create)
                 {
-                    _marginAmountReportIdElement = (XrElement)rtsrep("marginAmountReportId");
+                    _marginAmountReportIdElement = rtsrep("marginAmountReportId");
                     MarginAmountReport.AddChildFirst(_marginAmountReportIdElement);
                 }
             }
@@ -124,7 +124,7 @@ namespace CYVANO.Xml.Documents.Messages
                 _collateralPortfolioElement = MarginAmountReport["rtsrep:collateralPortfolio"];
                 if (_collateralPortfolioElement == null & create)
                 {
-                    _collateralPortfolioElement = (XrElement)rtsrep("collateralPortfolio");
+                    _collateralPortfolioElement = rtsrep("collateralPortfolio");
                     MarginAmountReport.AddChildAfter(_collateralPortfolioElement, "rtsrep:portfolioOwnerReference");
                 }
             }

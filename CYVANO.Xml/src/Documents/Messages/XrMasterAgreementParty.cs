@@ -15,7 +15,7 @@ namespace CYVANO.Xml.Documents.Messages
         /// A null element gives a fresh empty masterAgreementParty.
         /// </summary>
         public XrMasterAgreementParty(XrElement element)
-            : base(element ?? (XrElement)XrElement.rtsrep("masterAgreementParty"))
+            : base(element ?? XrElement.rtsrep("masterAgreementParty"))
         {
             Initialize();
         }

@@ -49,10 +49,10 @@ namespace CYVANO.Xml.Documents.Messages
 
       // A missing header element is replaced by a detached empty one, so the getters and setters
       // never see null.
-      _sentByElement = this["/rtsrep:signedDocument/rtsrep:document/*[1]/fpml:header/fpml:sentBy"] ?? (XrElement)XrElement.fpml("sentBy");
-      _sendToElement = this["/rtsrep:signedDocument/rtsrep:document/*[1]/fpml:header/fpml:sendTo"] ?? (XrElement)XrElement.fpml("sendTo");
-      _correlationIdElement = this["/rtsrep:signedDocument/rtsrep:document/*[1]/fpml:correlationId"] ?? (XrElement)XrElement.fpml("correlationId");
-      _parentCorrelationIdElement = this["/rtsrep:signedDocument/rtsrep:document/*[1]/fpml:parentCorrelationId"] ?? (XrElement)XrElement.fpml("parentCorrelationId");
+      _sentByElement = this["/rtsrep:signedDocument/rtsrep:document/*[1]/fpml:header/fpml:sentBy"] ?? XrElement.fpml("sentBy");
+      _sendToElement = this["/rtsrep:signedDocument/rtsrep:document/*[1]/fpml:header/fpml:sendTo"] ?? XrElement.fpml("sendTo");
+      _correlationIdElement = this["/rtsrep:signedDocument/rtsrep:document/*[1]/fpml:correlationId"] ?? XrElement.fpml("correlationId");
+      _parentCorrelationIdElement = this["/rtsrep:signedDocument/rtsrep:document/*[1]/fpml:parentCorrelationId"] ?? XrElement.fpml("parentCorrelationId");
 
       Action<IList<XrElement>> loadParties = pties =>
       {

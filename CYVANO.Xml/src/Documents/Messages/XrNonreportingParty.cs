@@ -8,7 +8,7 @@ namespace CYVANO.Xml.Documents.Messages
         /// A null element gives a fresh nonreportingParty.
         /// </summary>
         public XrNonreportingParty(XrElement element)
-            : base(element ?? (XrElement)XrElement.rtsrep("nonreportingParty"))
+            : base(element ?? XrElement.rtsrep("nonreportingParty"))
         {
             Initialize();
         }

@@ -33,7 +33,7 @@ namespace CYVANO.Xml.Documents.Messages
         /// the acknowledged message.
         /// </summary>
         public XrOutAcknowledgement(string sendTo, XrMessage inReplyTo, string inReplyToRepositoryMessageId = "", string inReplyToPartyMessageId = "", string messageId = "")
-            : this(messageId, XmlToolkit.SystemOwnCode, sendTo, inReplyTo.CorrelationId, (XrElement) inReplyTo.Doc.Root, inReplyToRepositoryMessageId, inReplyToPartyMessageId)
+            : this(messageId, XmlToolkit.SystemOwnCode, sendTo, inReplyTo.CorrelationId, inReplyTo.Doc.Root, inReplyToRepositoryMessageId, inReplyToPartyMessageId)
         {
         }
 

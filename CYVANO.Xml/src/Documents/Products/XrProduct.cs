@@ -22,7 +22,7 @@ namespace CYVANO.Xml.Documents.Products
 		{
 			// Only looked up, never created here; ProductType reads "" until its setter adds the
 			// element.
-			_productTypeElement = (XrElement)XElement?.Element(XmlToolkit.fpml + "productType");
+			_productTypeElement = XElement?.Element(XmlToolkit.fpml + "productType");
 
 			if (initializeProductId)
 				_productIdElement = XrElement.fpml(this, "productId", "", false);

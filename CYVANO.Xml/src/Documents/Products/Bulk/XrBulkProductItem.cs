@@ -27,7 +27,7 @@ namespace CYVANO.Xml.Documents.Products.Bulk
                 // payload.
                 if (_localTradeIdElement == null)
                 {
-                    _localTradeIdElement = (XrElement)rtsrep("localTradeId", value);
+                    _localTradeIdElement = rtsrep("localTradeId", value);
                     AddChildFirst(_localTradeIdElement);
                 }
                 else
