@@ -319,7 +319,7 @@ namespace CYVANO.Xml.Documents
             var versionElement = this["(//fpml:version)[1]"];
             // A document without an fpml:version element gets version -1, which Validate will then
             // try to look up.
-            this.SchemaVersion = versionElement?.AsInt ?? -1;
+            this.SchemaVersion = versionElement?.AsInt ?? XmlSchemaCache.DefaultSchemaVersion;
         }
 
         /// <summary>
