@@ -207,7 +207,7 @@ namespace CYVANO.Xml.Matching
                 || commonNames.Length != sameNameElements2.Count)
             {
                 Action<Dictionary<string, IList<XrElement>>, System.Action<XrXpathComparisonResult, List<string>>>
-                addExlusives =
+                addExclusives =
                     (sameNameElements, setter) =>
                     {
                         var extraNodes = sameNameElements.Keys.Except(commonNames);
@@ -228,8 +228,8 @@ namespace CYVANO.Xml.Matching
                 // The first call fills FirstMessageValues for names found only in element1; the
                 // second fills SecondMessageValues for names found only in element2. The other
                 // side keeps the empty list from the constructor.
-                addExlusives(sameNameElements1, (i, _) => { i.FirstMessageValues = _; });
-                addExlusives(sameNameElements2, (i, _) => { i.SecondMessageValues = _; });
+                addExclusives(sameNameElements1, (i, _) => { i.FirstMessageValues = _; });
+                addExclusives(sameNameElements2, (i, _) => { i.SecondMessageValues = _; });
             }
 
             return result;

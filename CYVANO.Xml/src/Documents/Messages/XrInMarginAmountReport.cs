@@ -92,11 +92,11 @@ namespace CYVANO.Xml.Documents.Messages
 
         public string MarginAmountReportId
         {
-            get { return GetmarginAmountReportIdElement()?.AsString; }
-            set { GetmarginAmountReportIdElement(true).AsString = value; }
+            get { return GetMarginAmountReportIdElement()?.AsString; }
+            set { GetMarginAmountReportIdElement(true).AsString = value; }
         }
 
-        private XrElement GetmarginAmountReportIdElement(bool create = false)
+        private XrElement GetMarginAmountReportIdElement(bool create = false)
         {
             if (_marginAmountReportIdElement == null && MarginAmountReport != null)
             {

@@ -487,12 +487,12 @@ namespace CYVANO.Xml.Documents.Messages
             //Последовательно обрабатываем участников со ссылками на документы и генерируем ссылки на них в итоговом документе
             
             //Проверяем генерируем ссылки на стороны(участников)
-            foreach (var taggedData in new[]{new{Num = 1, mergedParty = mergedXml.MasterAgreementParty1, sourceMessge = messageFor1Counterparty, partyMessageParty = messageFor1Counterparty.MasterAgreementParty1},
-                                             new{Num = 2, mergedParty = mergedXml.MasterAgreementParty2, sourceMessge = messageFor2Counterparty, partyMessageParty = messageFor2Counterparty.MasterAgreementParty2}})
+            foreach (var taggedData in new[]{new{Num = 1, mergedParty = mergedXml.MasterAgreementParty1, sourceMessage = messageFor1Counterparty, partyMessageParty = messageFor1Counterparty.MasterAgreementParty1},
+                                             new{Num = 2, mergedParty = mergedXml.MasterAgreementParty2, sourceMessage = messageFor2Counterparty, partyMessageParty = messageFor2Counterparty.MasterAgreementParty2}})
             {
                 // The href is resolved against the source message. On the next step it is replaced
                 // by the merged party id.
-                var partyMessagePartyInfo = taggedData.sourceMessge.GetParty(taggedData.partyMessageParty.Href);
+                var partyMessagePartyInfo = taggedData.sourceMessage.GetParty(taggedData.partyMessageParty.Href);
                 XrParty mergedXmlPartyInfo;
                 if (!addedParties.TryGetValue(partyMessagePartyInfo.PartyId, out mergedXmlPartyInfo))
                 {
@@ -507,7 +507,7 @@ namespace CYVANO.Xml.Documents.Messages
                 // party entry.
                 foreach (var reportingParty in taggedData.partyMessageParty.ReportingParties)
                 {
-                    var reportingPartyInfo = taggedData.sourceMessge.GetParty(reportingParty.Href);
+                    var reportingPartyInfo = taggedData.sourceMessage.GetParty(reportingParty.Href);
                     XrParty mergedXmlReportingPartyInfo;
                     if (!addedParties.TryGetValue(reportingPartyInfo.PartyId, out mergedXmlReportingPartyInfo))
                     {

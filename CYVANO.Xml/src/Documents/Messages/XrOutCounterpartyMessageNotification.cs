@@ -7,16 +7,16 @@ namespace CYVANO.Xml.Documents.Messages
     /// </summary>
     public class XrOutCounterpartyMessageNotification : XrOutgoingMessage
     {
-        private readonly XrIncomingMessage _couterpartyMessage;
+        private readonly XrIncomingMessage _counterpartyMessage;
 
-        public XrOutCounterpartyMessageNotification(string messageId, string sentBy, string sendTo, string correlationId, XrIncomingMessage couterpartyMessage)
+        public XrOutCounterpartyMessageNotification(string messageId, string sentBy, string sendTo, string correlationId, XrIncomingMessage counterpartyMessage)
             : base(messageId, sentBy, sendTo, correlationId)
         {
-            _couterpartyMessage = couterpartyMessage;
+            _counterpartyMessage = counterpartyMessage;
         }
 
-        public XrOutCounterpartyMessageNotification(string sendTo, string correlationId, XrIncomingMessage couterpartyMessage, string messageId = "")
-            : this(messageId, XmlToolkit.SystemOwnCode, sendTo, correlationId, couterpartyMessage)
+        public XrOutCounterpartyMessageNotification(string sendTo, string correlationId, XrIncomingMessage counterpartyMessage, string messageId = "")
+            : this(messageId, XmlToolkit.SystemOwnCode, sendTo, correlationId, counterpartyMessage)
         {
         }
 
@@ -34,7 +34,7 @@ namespace CYVANO.Xml.Documents.Messages
         {
             // The counterparty message's root element is embedded as is, so its own namespaces and
             // header travel with it.
-            XElement counterpartyMessageAsXml = _couterpartyMessage.XDoc.Root;
+            XElement counterpartyMessageAsXml = _counterpartyMessage.XDoc.Root;
 
             return
                 new XElement(XmlToolkit.rtsrep + "counterpartyMessageNotification",

@@ -19,7 +19,7 @@ namespace CYVANO.Xml.Documents.Messages.Trade
   {
     List<XrElement> _reconcilingRoots;
 
-    #region Construbtors
+    #region Constructors
     public XrInTrade(string xml)
       : base(xml)
     {
@@ -92,7 +92,7 @@ namespace CYVANO.Xml.Documents.Messages.Trade
       InitializeImpl();
     }
     protected virtual void InitializeImpl() { }
-    #endregion Construbtors
+    #endregion Constructors
 
     #region Matching
     protected sealed override List<XrElement> ReconcilingRoots => _reconcilingRoots;
@@ -298,8 +298,8 @@ namespace CYVANO.Xml.Documents.Messages.Trade
       // The product is always compared; collateral is compared only when both sides have it, and a
       // one-sided collateral counts as a mandatory difference.
       var prodComp = new XrElementComparer(Product, other.Product);
-      var prodReuslt = prodComp.Compare();
-      matchingResult.AddXpathComparisonResults(prodReuslt);
+      var prodResult = prodComp.Compare();
+      matchingResult.AddXpathComparisonResults(prodResult);
 
       if (Collateral != null && other.Collateral != null)
       {
