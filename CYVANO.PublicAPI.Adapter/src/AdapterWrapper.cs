@@ -215,7 +215,7 @@ namespace CYVANO.PublicAPI.Adapter
         /// </summary>
         public void Dispose()
         {
-            ((IDisposable)_connection).Dispose();
+            _connection.Dispose();
             _signProvider = null;
         }
     }
