@@ -83,21 +83,18 @@ namespace CYVANO.PublicAPI.Adapter
         {
             var f = FileContent.FromString(name, xml);
             // The signer info is built from the account and party loaded by Initialize.
-            f = _signProvider.Sign(f, new SignerInfo(_party, _account));
-            return f;
+            return _signProvider.Sign(f, new SignerInfo(_party, _account));
         }
 
         public FileContent CreateFileContent(string filePath)
         {
             var f = FileContent.FromFile(filePath);
-            f = _signProvider.Sign(f, new SignerInfo(_party, _account));
-            return f;
+            return _signProvider.Sign(f, new SignerInfo(_party, _account));
         }
 
         public async Task<IReadOnlyList<Party>> GetPartiesAsync()
         {
-            var parties = await _connection.Parties.GetPartiesAsync(true, _cancellationToken);
-            return parties;
+            return await _connection.Parties.GetPartiesAsync(true, _cancellationToken);
         }
 
         public async Task<IncomingMessage> PostMessageAsync(FileContent file)
@@ -120,8 +117,7 @@ namespace CYVANO.PublicAPI.Adapter
         {
             try
             {
-                var m = await _connection.IncomingMessages.GetMessageAsync(repositoryId, sinceRevision: null, cancellationToken: _cancellationToken);
-                return m;
+                return await _connection.IncomingMessages.GetMessageAsync(repositoryId, sinceRevision: null, cancellationToken: _cancellationToken);
             }
             catch (Exception ex) 
             {
@@ -135,8 +131,7 @@ namespace CYVANO.PublicAPI.Adapter
             try
             {
                 // rev and chunckSize are passed through unchanged, null included; a 304 gives null.
-                var m = await _connection.IncomingMessages.Stream.GetChunkAsync(sinceRevision: rev, chunkSize: chunckSize, throwIfNotModified: false, cancellationToken: _cancellationToken);
-                return m;
+                return await _connection.IncomingMessages.Stream.GetChunkAsync(sinceRevision: rev, chunkSize: chunckSize, throwIfNotModified: false, cancellationToken: _cancellationToken);
             }
             catch (Exception ex)
             {
@@ -149,8 +144,7 @@ namespace CYVANO.PublicAPI.Adapter
         {
             try
             {
-                var m = await _connection.IncomingMessages.GetMessageXmlAsync(repositoryId, cancellationToken: _cancellationToken);
-                return m;
+                return await _connection.IncomingMessages.GetMessageXmlAsync(repositoryId, cancellationToken: _cancellationToken);
             }
             catch (Exception ex)
             {
@@ -167,8 +161,7 @@ namespace CYVANO.PublicAPI.Adapter
         {
             try
             {
-                var m = await _connection.OutgoingMessages.Stream.GetChunkAsync(sinceRevision: rev, chunkSize: chunckSize, throwIfNotModified: false, cancellationToken: _cancellationToken);
-                return m;
+                return await _connection.OutgoingMessages.Stream.GetChunkAsync(sinceRevision: rev, chunkSize: chunckSize, throwIfNotModified: false, cancellationToken: _cancellationToken);
             }
             catch (NotModifiedException notModifiedException)
             {
@@ -186,8 +179,7 @@ namespace CYVANO.PublicAPI.Adapter
         {
             try
             {
-                var m = await _connection.OutgoingMessages.GetMessageAsync(repositoryId, sinceRevision: null, cancellationToken: _cancellationToken);
-                return m;
+                return await _connection.OutgoingMessages.GetMessageAsync(repositoryId, sinceRevision: null, cancellationToken: _cancellationToken);
             }
             catch (Exception ex)
             {
@@ -200,8 +192,7 @@ namespace CYVANO.PublicAPI.Adapter
         {
             try
             {
-                var m = await _connection.OutgoingMessages.GetMessageXmlAsync(repositoryId, cancellationToken: _cancellationToken);
-                return m;
+                return await _connection.OutgoingMessages.GetMessageXmlAsync(repositoryId, cancellationToken: _cancellationToken);
             }
             catch (Exception ex)
             {
