@@ -24,9 +24,7 @@ namespace CYVANO.PublicAPI.Implementation
             // The attachment is optional; Post ignores null, so the request then carries only the
             // XML part.
             var request = Request.Create(CollectionRootUrl).Post(xmlFile).Post(attachment);
-            var responseContract = await Http.PostAsync<IncomingMessage>(request, cancellationToken);
-
-            return responseContract;
+            return await Http.PostAsync<IncomingMessage>(request, cancellationToken);
         }
 
         protected override string CollectionRootUrl => BASE_URL;
