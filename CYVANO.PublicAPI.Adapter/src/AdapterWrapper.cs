@@ -126,12 +126,12 @@ namespace CYVANO.PublicAPI.Adapter
             return null;
         }
 
-        public async Task<IMessageStreamChunk<IncomingMessage>> GetIncomingMessageSinceAsync(long? rev, int? chunckSize)
+        public async Task<IMessageStreamChunk<IncomingMessage>> GetIncomingMessageSinceAsync(long? rev, int? chunkSize)
         {
             try
             {
-                // rev and chunckSize are passed through unchanged, null included; a 304 gives null.
-                return await _connection.IncomingMessages.Stream.GetChunkAsync(sinceRevision: rev, chunkSize: chunckSize, throwIfNotModified: false, cancellationToken: _cancellationToken);
+                // rev and chunkSize are passed through unchanged, null included; a 304 gives null.
+                return await _connection.IncomingMessages.Stream.GetChunkAsync(sinceRevision: rev, chunkSize: chunkSize, throwIfNotModified: false, cancellationToken: _cancellationToken);
             }
             catch (Exception ex)
             {
@@ -157,11 +157,11 @@ namespace CYVANO.PublicAPI.Adapter
         /// Returns null both when the server reports nothing new (logged as a warning) and on any
         /// other error (logged as an error).
         /// </summary>
-        public async Task<IMessageStreamChunk<OutgoingMessage>> GetOutgoingMessageSinceAsync(long? rev, int? chunckSize = null)
+        public async Task<IMessageStreamChunk<OutgoingMessage>> GetOutgoingMessageSinceAsync(long? rev, int? chunkSize = null)
         {
             try
             {
-                return await _connection.OutgoingMessages.Stream.GetChunkAsync(sinceRevision: rev, chunkSize: chunckSize, throwIfNotModified: false, cancellationToken: _cancellationToken);
+                return await _connection.OutgoingMessages.Stream.GetChunkAsync(sinceRevision: rev, chunkSize: chunkSize, throwIfNotModified: false, cancellationToken: _cancellationToken);
             }
             catch (NotModifiedException notModifiedException)
             {
