@@ -34,7 +34,7 @@ namespace CYVANO.PublicAPI.Adapter
         {
             // Throws unless the own party has exactly one identifier of type "REP"; also requires
             // Initialize to have completed first.
-            get { return _party.Identifiers.Single(identifier => identifier.Type == "REP").Value; }
+            get { return _party.Identifiers.Single(identifier => identifier.Type == PartyIdentifierTypes.REP).Value; }
         }
         public string ServerVersion { get { return _serverVersion; } }
         public string ApiAdapterVersion { get { return _apiAdapterVersion; } }

@@ -43,6 +43,6 @@ namespace CYVANO.PublicAPI
         /// <param name="cancellationToken">Обработчик отмены.</param>
         /// <returns>Информация об УПР.</returns>
         /// <exception cref="RestApiException">Произошла ошибка.</exception>
-        Task<Party> FindPartyAsync(string identifier, string identifierType = "REP", CancellationToken cancellationToken = default(CancellationToken));
+        Task<Party> FindPartyAsync(string identifier, string identifierType = PartyIdentifierTypes.REP, CancellationToken cancellationToken = default(CancellationToken));
     }
 }

@@ -110,7 +110,7 @@ namespace CYVANO.PublicAPI.Implementation
         private XrSignature CreateXrSignature(SignerInfo signerInfo, byte[] signature)
         {
             var partyId = signerInfo.Party.Identifiers
-                              .FirstOrDefault(p => p.Type == "REP") ?? signerInfo.Party.Identifiers.FirstOrDefault() ??
+                              .FirstOrDefault(p => p.Type == PartyIdentifierTypes.REP) ?? signerInfo.Party.Identifiers.FirstOrDefault() ??
                           new PartyIdentifier {Type = "NONREF", Value = "NONREF"};
 
             var xrSignature = new XrSignature
@@ -125,7 +125,7 @@ namespace CYVANO.PublicAPI.Implementation
                 Surname = signerInfo.Account.LastName
             };
             xrSignature.Party.ClearPartyIds();
-            if (partyId.Type != "REP")
+            if (partyId.Type != PartyIdentifierTypes.REP)
             {
                 xrSignature.Party.SetPartyId(partyId.Type, partyId.Value);
             }

@@ -38,7 +38,7 @@ namespace CYVANO.PublicAPI.Implementation
             return await _http.GetAsync<Party>(request, cancellationToken);
         }
 
-        public async Task<Party> FindPartyAsync(string identifier, string identifierType = "REP",
+        public async Task<Party> FindPartyAsync(string identifier, string identifierType = PartyIdentifierTypes.REP,
             CancellationToken cancellationToken = default)
         {
             if (string.IsNullOrEmpty(identifier))
