@@ -1,273 +1,300 @@
 namespace CYVANO.Gateway
 {
-    using MahApps.Metro.Controls;
-    using NLog;
-    using NLog.Config;
-    using NLog.Targets;
-    using CYVANO.Forms;
-    using CYVANO.Gateway.Data.ConfigDb;
-    using CYVANO.Gateway.Data.Manage.Commands;
-    using CYVANO.Gateway.Data.MessagesDb;
-    using CYVANO.Gateway.Interfaces;
-    using CYVANO.Gateway.Interfaces.Helpers;
-    using CYVANO.Gateway.Models;
-    using MahApps.Metro.Controls.Dialogs;
     using System;
+    using System.Diagnostics;
+    using System.IO;
+    using System.Threading.Tasks;
+    using System.Web;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Media;
     using System.Windows.Threading;
-    using System.IO;
-    using System.ComponentModel;
-    using System.Diagnostics;
-    using System.Threading.Tasks;
 
-    /// <summary>
-    /// Логика взаимодействия для ServiceWindow.xaml
-    /// </summary>
+    using MahApps.Metro.Controls;
+    using MahApps.Metro.Controls.Dialogs;
+
+    using NLog;
+    using NLog.Layouts;
+    using NLog.Targets;
+    
+    using Data.Manage.Commands;
+    using Data.MessagesDb;
+    using Data.ConfigDb;
+    using Gateway.Controls;
+    using Forms;
+    using Gateway.Models;
+    using Interfaces;
+
     public partial class ServiceWindow : MetroWindow, IServiceWindow
     {
-        private NLog.Logger logger;
+        private Logger logger;
+
         public static int SelfHostServerPort { get; private set; }
+
+        private SelfHostRunner _selfHostServer;
+
         public Dispatcher CurrentDispatcher { get; private set; }
 
-        public IService Service { get { return this._service; } }
+        private Service _service;
+        public IService Service => _service;
 
-        private CYVANO.Gateway.Service _service = null;
-        private ServiceModel _serviceModel = null;
-        private SentMessagesModel _sentMessagesModel = null;
-        private ReceivedMessagesModel _receivedMessagesModel = null;
-        private DraftMessagesModel _draftMessagesModel = null;
-        private ServiceStatusModel _serviceStatusModel = null;
-        private ServiceMessagesModel _serviceMessagesModel = null;
-        private SelfHostRunner _selfHostServer = null;
+        private ServiceModel _serviceModel;
+        private SentMessagesModel _sentMessagesModel;
+        private ReceivedMessagesModel _receivedMessagesModel;
+        private DraftMessagesModel _draftMessagesModel;
+        private ServiceStatusModel _serviceStatusModel;
+        private ServiceMessagesModel _serviceMessagesModel;
 
         public ServiceWindow()
         {
-            InitializeComponent();
+            this.InitializeComponent();
         }
 
         /// <summary>
-        /// Initiator must finish first because the self-host server reads the port from
-        /// _serviceModel and uses _draftMessagesModel. An exception from Initiator escapes this
-        /// async void handler to the dispatcher.
+        /// Initiator must finish first, since it creates the models and database settings used
+        /// below.
         /// </summary>
-        private async void MetroWindow_Initialized(object sender, EventArgs e)
+        private async void MetroWindow_Initialized(object sender, System.EventArgs e)
         {
             this.CurrentDispatcher = this.Dispatcher;
 
-            // Инициализация данных с результатами работы сервиса
-            // Дожидаемся инита данных 
             await this.Initiator();
 
-            // Запускаем SelfHost - внутренний сервер
+            // A failure here is only logged, so the window still opens without the local web
+            // server.
             try
             {
-                ServiceWindow.SelfHostServerPort = this._serviceModel.LocalHostPort;
-                this._selfHostServer = new SelfHostRunner(ServiceWindow.SelfHostServerPort, Settings.MessagesDbConnectionString, this._draftMessagesModel);
-                this._selfHostServer.Start();
+                SelfHostServerPort = _serviceModel.LocalHostPort;
+                _selfHostServer = new SelfHostRunner(SelfHostServerPort, Settings.MessagesDbConnectionString, _draftMessagesModel);
+                _selfHostServer.Start();
             }
-            catch (Exception exc)
+            catch (Exception ex)
             {
-                // A failed server start is only logged and the window keeps running with
-                // _selfHostServer possibly null. The logger is assigned in Initiator, so it is set
-                // by now.
-                logger.Error("SelfHost init error.");
-                logger.Error(exc.Message);
-                logger.Error(exc.StackTrace);
-                logger.Error(exc.InnerException);
+                this.logger.Error("SelfHost init error.");
+                this.logger.Error(ex.Message);
+                this.logger.Error(ex.StackTrace);
+                this.logger.Error(ex.InnerException);
             }
 
-            // The draft context menu is built from the template codes even if the server failed to
-            // start.
+            // Runs whether or not the server started.
             this.DraftMessagesControl.CreateMessageContexMenu_Initialized(SelfHostRunner.CodeToTemplateData);
         }
 
+        /// <summary>
+        /// Steps run in order: logging, database folder, config database, then messages database
+        /// and models.
+        /// </summary>
         private async Task Initiator()
         {
-            // Init models
-            this._serviceMessagesModel = new CYVANO.Gateway.Models.ServiceMessagesModel();
-            // Logging is configured before any logger is taken, so every logger writes to the file
-            // target.
+            // Created before logging starts so that service messages can be recorded from the
+            // start.
+            _serviceMessagesModel = new ServiceMessagesModel();
             ConfigureLogger();
             this.logger = LogManager.GetLogger("MainWindow");
-
-            // Также проверяем корректность базы данных
-            string dbpath = ".\\db";
-            // CreateDatabaseCommand and Settings.CheckMessagesDb both need this folder to exist.
-            // The relative path resolves against the current directory, as "db" does in Settings.
-            if (!System.IO.Directory.Exists(dbpath))
-                System.IO.Directory.CreateDirectory(dbpath);
-
-            // Create only when missing, then always upgrade, so an existing database is brought to
-            // the current schema.
-            CreateDatabaseCommand createCmd = new CreateDatabaseCommand(Settings.ConfigDbConnectionString);
-            if (!createCmd.DbIsExist())
-                createCmd.Execute();
-                
-            UpgradeCommand upCmd = new UpgradeCommand(Settings.ConfigDbConnectionString);
-            upCmd.Execute();
-                
-            ConfigDbTools tools = new ConfigDbTools(Settings.ConfigDbConnectionString, false);
-            this._serviceModel = new ServiceModel(tools);
-            this._serviceStatusModel = new ServiceStatusModel();
-
-            // MessagesDbConnectionString is null until this call, so it must come before anything
-            // that reads it.
-            Settings.CheckMessagesDb();
-            CreateDatabaseCommand createCmd2 = new CreateDatabaseCommand(Settings.MessagesDbConnectionString);
-            if (!createCmd2.DbIsExist())
-                createCmd2.Execute();
-
-            UpgradeCommand upCmd2 = new UpgradeCommand(Settings.MessagesDbConnectionString);
-            upCmd2.Execute();
-                
-            // One MessagesDbTools instance is shared by all three models, and they are initialized
-            // one after another.
-            var messagesDbTools = new MessagesDbTools(Settings.MessagesDbConnectionString, false);
-            this._sentMessagesModel = new SentMessagesModel(messagesDbTools, _serviceModel, this);
-            await this._sentMessagesModel.InitAsync();
-            this._receivedMessagesModel = new ReceivedMessagesModel(messagesDbTools, _serviceModel, this);
-            await this._receivedMessagesModel.InitAsync();
-            this._draftMessagesModel = new DraftMessagesModel(messagesDbTools, _serviceModel, this);
-            await this._draftMessagesModel.InitAsync();
-
-            // XAML bindings refer to these property names, so renaming one breaks its bindings
-            // without a compile error.
-            this.DataContext = new
+       
+            // Must exist before Settings.CheckMessagesDb lists files in it.
+            if (!Directory.Exists(@".\db"))
             {
-                ServiceModelContext = this._serviceModel,
-                ServiceStatusModelContext = this._serviceStatusModel,
-                SentMessagesContext = this._sentMessagesModel,
-                ReceivedMessagesContext = this._receivedMessagesModel,
-                DraftMessagesContext = this._draftMessagesModel,
-                ServiceMessagesContext = this._serviceMessagesModel,
-            };
+                Directory.CreateDirectory(@".\db");
+            }
             
-            // Устанавливаем заголовок приложения
-            Version curVersion = typeof(ServiceWindow).Assembly.GetName().Version;
-            string curFileVersion = FileVersionInfo.GetVersionInfo(typeof(ServiceWindow).Assembly.Location).ProductVersion;
-            // ProductVersion is appended to the title only when the assembly build number is
-            // non-zero.
-            if (curVersion.Build != 0) this.Title = this.Title + string.Format(" ({0})", curFileVersion);
-        }
-
-        /// <summary>
-        /// Конфигурация логгера
-        /// </summary>
-        private static void ConfigureLogger()
-        {
-            // Replaces the whole NLog configuration. Everything from Trace up goes to one file per
-            // day under logs in the base directory.
-            var config = new LoggingConfiguration();
-            var fileTarget = new NLog.Targets.FileTarget();
-            fileTarget.FileName = "${basedir}/logs/${shortdate}.log";
-            fileTarget.Layout =
-                "${date:format=HH\\:mm\\:ss.fff} [${logger}] ${level} ${message} ${exception:format=tostring}";
-            config.AddTarget("file", fileTarget);
-            var rule = new LoggingRule("*", LogLevel.Trace, fileTarget);
-            config.LoggingRules.Add(rule);
-            LogManager.Configuration = config;
-        }
-
-        private async void Button_Start_Click(object sender, RoutedEventArgs e)
-        {
-            // Button states act as the running flag: Start is enabled only while no service runs.
-            if (this.Button_Start.IsEnabled)
+            var configCreateDatabaseCommand = new CreateDatabaseCommand(Settings.ConfigDbConnectionString);
+            
+            if (!configCreateDatabaseCommand.DbIsExist())
             {
-                bool startService = await this.PreStartChecking();
-                if (startService) 
-                {
-                    this._service = new Service(this._serviceStatusModel, this._serviceModel, this._sentMessagesModel, this._receivedMessagesModel, this._draftMessagesModel, this);
-                    this.Button_Start.IsEnabled = false;
-                    // The settings flyout stays disabled while the service runs, so folder
-                    // settings cannot change under it.
-                    this.SettingsFlyout.IsEnabled = false;
-                    // The models receive the new service before it starts.
-                    this._sentMessagesModel?.SetService(this._service);
-                    this._receivedMessagesModel?.SetService(this._service);
-                    this._service?.Start();
-                    this.Button_Stop.IsEnabled = true;
-                    this.Button_GetAllMessage.IsEnabled = true;
-                }
+                configCreateDatabaseCommand.Execute();
+            }
+            
+            // Runs on every start, whether the database was just created or already existed.
+            new UpgradeCommand(Settings.ConfigDbConnectionString).Execute();
+
+            // The config database must be created and upgraded before ServiceModel reads settings
+            // from it.
+            var configDbTools = new ConfigDbTools(Settings.ConfigDbConnectionString, false);
+            _serviceModel = new ServiceModel(configDbTools);
+            _serviceStatusModel = new ServiceStatusModel();
+
+            // MessagesDbConnectionString stays null until this call.
+            Settings.CheckMessagesDb();
+
+            var createDatabaseCommand = new CreateDatabaseCommand(Settings.MessagesDbConnectionString);
+            
+            if (!createDatabaseCommand.DbIsExist())
+            {
+                createDatabaseCommand.Execute();
+            }
+            
+            new UpgradeCommand(Settings.MessagesDbConnectionString).Execute();
+            
+            var messagesDbTools = new MessagesDbTools(Settings.MessagesDbConnectionString, false);
+            
+            // Each model is loaded in turn before the DataContext is set, so the bindings see
+            // loaded data.
+            _sentMessagesModel = new SentMessagesModel(messagesDbTools, _serviceModel, this);
+            await _sentMessagesModel.InitAsync();
+
+            _receivedMessagesModel = new ReceivedMessagesModel(messagesDbTools, _serviceModel, this);
+            await _receivedMessagesModel.InitAsync();
+
+            _draftMessagesModel = new DraftMessagesModel(messagesDbTools, _serviceModel, this);
+            await _draftMessagesModel.InitAsync();
+
+            this.DataContext = new
+                    {
+                        Settings = _serviceModel,
+                        ServiceStatusModel = _serviceStatusModel,
+                        SentMessages = _sentMessagesModel,
+                        ReceivedMessages = _receivedMessagesModel,
+                        DraftMessages = _draftMessagesModel,
+                        ServiceMessages = _serviceMessagesModel
+                    };
+
+            // Version info in title
+            var version = typeof(ServiceWindow).Assembly.GetName().Version;
+
+            var assemblyVersion = FileVersionInfo.GetVersionInfo(typeof(ServiceWindow).Assembly.Location).ProductVersion;
+
+            if (version.Build != 0)
+            {
+                this.Title += $" ({assemblyVersion})";
             }
         }
 
+        /// <summary>
+        /// Replaces the whole NLog configuration: every level from Trace up goes to one file per
+        /// day under logs in the base directory.
+        /// </summary>
+        private static void ConfigureLogger()
+        {
+            var config = new NLog.Config.LoggingConfiguration();
+            var fileTarget = new FileTarget();
+            fileTarget.FileName = @"${basedir}/logs/${shortdate}.log";
+            fileTarget.Layout = @"${date:format=HH\:mm\:ss.fff} [${logger}] ${level} ${message} ${exception:format=tostring}";
+            config.AddTarget("file", fileTarget);
+            NLog.Config.LoggingRule rule = new NLog.Config.LoggingRule("*", LogLevel.Trace, fileTarget);
+            config.LoggingRules.Add(rule);
+            NLog.LogManager.Configuration = config;
+        }
+
+        #region Service control
+
+        #region Buttons handlers
+
+        /// <summary>
+        /// A new Service is built on each start and dropped again by StopService.
+        /// </summary>
+        private async void Button_Start_Click(object sender, RoutedEventArgs e)
+        {
+            if (this.Button_Start.IsEnabled && await this.PreStartChecking())
+            {
+                this._service = new Service(_serviceStatusModel, this._serviceModel, this._sentMessagesModel, _receivedMessagesModel, _draftMessagesModel, this);
+                this.Button_Start.IsEnabled = false;
+
+                // Settings stay locked while the service runs, so folders cannot change under it.
+                this.SettingsFlyout.IsEnabled = false;
+
+                // Both models get the new instance; the draft model gets it only through the
+                // constructor.
+                this._sentMessagesModel?.SetService(this._service);
+                _receivedMessagesModel?.SetService(this._service);
+
+                this._service?.Start();
+
+                this.Button_Stop.IsEnabled = true;
+
+                this.Button_GetAllMessage.IsEnabled = true;
+            }
+        }
+
+        /// <summary>
+        /// Only the outgoing, received, sent and error folders are checked here.
+        /// </summary>
         private async Task<bool> PreStartChecking()
         {
-            bool currentCheck = false;
-            bool result = true;
-            string message = "Please see: ";
+            var okToStart = true;
+            // Missing folders are appended, e.g. "Please see: 'Received messages folder'; 'Sent
+            // messages folder'; ".
+            var message = "Please see: ";
+
             if (!Directory.Exists(this._serviceModel.OutFolder))
-            { 
+            {
                 message += "'Outgoing messages folder'; ";
-                // currentCheck is always false, so any missing folder makes the result false.
-                // Every missing folder is listed, not just the first.
-                result &= currentCheck;
+                okToStart = false;
             }
 
             if (!Directory.Exists(this._serviceModel.InFolder))
             {
                 message += "'Received messages folder'; ";
-                result &= currentCheck;
+                okToStart = false;
             }
 
             if (!Directory.Exists(this._serviceModel.SentFolder))
             {
                 message += "'Sent messages folder'; ";
-                result &= currentCheck;
+                okToStart = false;
             }
 
             if (!Directory.Exists(this._serviceModel.ErrorFolder))
             {
                 message += "'Error messages folder'; ";
-                result &= currentCheck;
+                okToStart = false;
             }
 
-            var mySettings = new MetroDialogSettings()
+            MetroDialogSettings mySettings = new MetroDialogSettings()
             {
                 AffirmativeButtonText = "Ok",
                 AnimateShow = true,
                 AnimateHide = false
             };
 
-            if (!result)
+            // The dialog appears only when a check failed.
+            if (!okToStart)
             {
-                var dlg = await DialogManager.ShowMessageAsync(this, "Incorrect paths of folders", message, MessageDialogStyle.Affirmative, mySettings);
+                await this?.ShowMessageAsync("Incorrect paths of folders", message, MessageDialogStyle.Affirmative, mySettings);
             }
-
-            return result;
+            
+            return okToStart;
         }
 
         private void Button_Stop_Click(object sender, RoutedEventArgs e)
         {
-            // A disabled Start button means a service is running.
+            // A disabled Start button means the service is running.
             if (!this.Button_Start.IsEnabled)
             {
                 this.StopService();
             }
         }
 
+        /// <summary>
+        /// Works with no service as well, e.g. when closing before Start.
+        /// </summary>
         private void StopService()
         {
-            // When no service exists, Stop is skipped and the buttons are still reset.
-            this._service?.Stop();
+            if (this._service != null)
+            {
+                this._service.Stop();
+            }
+
             this._service = null;
             this.Button_Start.IsEnabled = true;
+
             this.SettingsFlyout.IsEnabled = true;
+
             this.Button_Stop.IsEnabled = false;
             this.Button_GetAllMessage.IsEnabled = false;
         }
 
         private void Button_Settings_Click(object sender, RoutedEventArgs e)
         {
+            // Index 0 is the settings flyout, the only entry in the FlyoutsControl.
             this.ToggleFlyout(0);
         }
 
         private void ToggleFlyout(int index)
         {
-            // Index 0 is SettingsFlyout, the only flyout declared in XAML.
             var flyout = this.Flyouts.Items[index] as Flyout;
+
+            // Items that are not flyouts are ignored.
             if (flyout == null)
             {
                 return;
@@ -278,12 +305,11 @@ namespace CYVANO.Gateway
 
         private async void Button_GetAllMessage_Click(object sender, RoutedEventArgs e)
         {
-            if (!this.Button_Start.IsEnabled)
-            {
-                // Disabled to prevent overlapping fetches. The nested finally blocks fetch
-                // received messages even if the sent fetch throws, and always re-enable the
-                // button. An exception still propagates afterwards.
+            if (!this.Button_Start.IsEnabled) {
+
                 this.Button_GetAllMessage.IsEnabled = false;
+                // The nested finally blocks fetch received messages even if the sent fetch throws,
+                // and always re-enable the button. The exception is still raised afterwards.
                 try
                 {
                     await this._sentMessagesModel.GetAllMessages();
@@ -292,7 +318,7 @@ namespace CYVANO.Gateway
                 {
                     try
                     {
-                        await this._receivedMessagesModel.GetAllMessages();
+                        await _receivedMessagesModel.GetAllMessages();
                     }
                     finally
                     {
@@ -302,14 +328,15 @@ namespace CYVANO.Gateway
             }
         }
 
-        private async void MetroWindow_Closing(object sender, CancelEventArgs e)
+        #endregion Buttons handlers
+
+        private async void MetroWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // Must be set before the first await, because the handler returns to WPF there.
-            // Closing then happens only through Shutdown, and choosing Cancel leaves the window
-            // open.
+            // Closing is cancelled up front because the handler returns at its first await. The
+            // window closes only through Shutdown below.
             e.Cancel = true;
 
-            var mySettings = new MetroDialogSettings()
+            MetroDialogSettings mySettings = new MetroDialogSettings()
             {
                 AffirmativeButtonText = "Yes",
                 NegativeButtonText = "Cancel",
@@ -317,44 +344,57 @@ namespace CYVANO.Gateway
                 AnimateHide = false
             };
 
-            var result = await DialogManager.ShowMessageAsync(this, "", "Do you want to close application?",
-                MessageDialogStyle.AffirmativeAndNegative, mySettings);
-            if (result == MessageDialogResult.Affirmative)
+            var result = await this.ShowMessageAsync(string.Empty,
+              "Do you want to close application?",
+              MessageDialogStyle.AffirmativeAndNegative,
+              mySettings);
+
+            switch (result)
             {
-                // останов сервера на закрытие (для внутреннего сервера).
-                this._selfHostServer?.Stop();
-
-                // Завершение работы сервиса
-                this.StopService();
-
-                // Закрытие приложения
-                Application.Current.Shutdown();
+                case MessageDialogResult.Negative:
+                break;
+                // The web server stops first, then the service, then the application.
+                case MessageDialogResult.Affirmative:
+                    this._selfHostServer?.Stop();
+                    StopService();
+                    System.Windows.Application.Current.Shutdown();
+                break;
             }
         }
 
-        #region Interface IServiceWindow
+        #endregion Service control
 
         /// <summary>
-        /// Добавление нового сообщения в панель статуса сервиса.
+        /// The status bar shows only the latest Info or Error text. Every message of any type goes
+        /// into the list.
         /// </summary>
-        /// <param name="message">Текст сообщения.</param>
-        /// <param name="type">Тип сообщения.</param>
         public void AddNewServiceMessage(string message, ServiceMessageType type)
         {
-            // Only Info and Error reach the status bar; other types are only added to the list.
-            // This touches WPF elements, so it must run on the window's dispatcher thread.
-            if (type == ServiceMessageType.Info)
+            switch (type)
             {
-                this.LastServiceMessage.Content = new TextBlock() { Text = String.Format("{0} {1}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), message), SnapsToDevicePixels = true };
-            }
-            else if (type == ServiceMessageType.Error)
-            {
-                this.LastServiceMessage.Content = new TextBlock() { Text = String.Format("{0} {1}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), message), SnapsToDevicePixels = true, Foreground = Brushes.LightCoral };
+                case ServiceMessageType.Info:
+                    this.LastServiceMessage.Content = new TextBlock() 
+                    { 
+                        Text = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {message}", 
+                        SnapsToDevicePixels = true 
+                    };
+                break;
+                case ServiceMessageType.Error:
+                    this.LastServiceMessage.Content = new TextBlock() 
+                    { 
+                        Text = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {message}", 
+                        SnapsToDevicePixels = true,
+                        Foreground = Brushes.LightCoral
+                    };
+                break;
             }
 
-            this._serviceMessagesModel.Messages.Add(new ServiceMessage() { Type = type, DateTime = DateTime.Now, Text = message });
+            this._serviceMessagesModel.Messages.Add(new ServiceMessage
+            {
+                Type = type,
+                DateTime = DateTime.Now,
+                Text = message
+            });
         }
-
-        #endregion
     }
 }
