@@ -35,38 +35,38 @@ namespace CYVANO.Gateway.Windows
         {
             // An empty name matches no case below, so a sender that is not a TextBox still opens
             // the dialog, but the chosen folder is discarded.
-            string textBoxTag = string.Empty;
+            string textBoxName = string.Empty;
 
             if (sender is TextBox)
             {
-                textBoxTag = (sender as TextBox).Name;
+                textBoxName = (sender as TextBox).Name;
             }
             
-            var csvDialog = new Forms.FolderBrowserDialog();
+            var folderDialog = new Forms.FolderBrowserDialog();
             
-            Forms.DialogResult result = csvDialog.ShowDialog();
+            Forms.DialogResult result = folderDialog.ShowDialog();
 
             // Cancel or closing the dialog leaves every folder box unchanged.
             if(result == Forms.DialogResult.OK)
             {
                 // The case labels must match the TextBox names declared in XAML; a renamed box
                 // falls to default and never receives the selected path.
-                switch (textBoxTag)
+                switch (textBoxName)
 	            {
                     case "OutFolderTextBox":
-                        this.OutFolderTextBox.Text = csvDialog.SelectedPath;
+                        this.OutFolderTextBox.Text = folderDialog.SelectedPath;
                         break;
                     case "InFolderTextBox":
-                        this.InFolderTextBox.Text = csvDialog.SelectedPath;
+                        this.InFolderTextBox.Text = folderDialog.SelectedPath;
                         break;
                     case "SentFolderTextBox":
-                        this.SentFolderTextBox.Text = csvDialog.SelectedPath;
+                        this.SentFolderTextBox.Text = folderDialog.SelectedPath;
                         break;
                     case "ErrorFolderTextBox":
-                        this.ErrorFolderTextBox.Text = csvDialog.SelectedPath;
+                        this.ErrorFolderTextBox.Text = folderDialog.SelectedPath;
                         break;
                     case "DraftFolderTextBox":
-                        this.DraftFolderTextBox.Text = csvDialog.SelectedPath;
+                        this.DraftFolderTextBox.Text = folderDialog.SelectedPath;
                         break;
                     default:                        
                         break;
