@@ -250,7 +250,7 @@ namespace CYVANO.Gateway
             // The dialog appears only when a check failed.
             if (!okToStart)
             {
-                await this?.ShowMessageAsync("Incorrect paths of folders", message, MessageDialogStyle.Affirmative, mySettings);
+                await this.ShowMessageAsync("Incorrect paths of folders", message, MessageDialogStyle.Affirmative, mySettings);
             }
             
             return okToStart;

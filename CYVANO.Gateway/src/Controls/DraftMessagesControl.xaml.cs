@@ -60,7 +60,7 @@ namespace CYVANO.Gateway.Controls
 		{
 			IModel currentModel = this.DataContext as IModel;
 
-			(currentModel as IModel).ClearFilters();
+			currentModel.ClearFilters();
 		}
 
 

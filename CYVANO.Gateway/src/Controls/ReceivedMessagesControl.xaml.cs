@@ -25,7 +25,7 @@ namespace CYVANO.Gateway.Controls
         private void Button_FiltersWindow_Show_Click(object sender, RoutedEventArgs e)
         {
             // Only Collapsed switches to Visible; both Visible and Hidden switch to Collapsed.
-            filtersGrid.Visibility = (filtersGrid.Visibility == Visibility.Collapsed) ? filtersGrid.Visibility = Visibility.Visible : filtersGrid.Visibility = Visibility.Collapsed;
+            filtersGrid.Visibility = (filtersGrid.Visibility == Visibility.Collapsed) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>
