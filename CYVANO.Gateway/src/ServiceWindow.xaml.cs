@@ -152,11 +152,11 @@ namespace CYVANO.Gateway
             // Version info in title
             var version = typeof(ServiceWindow).Assembly.GetName().Version;
 
-            var assemblyVersion = FileVersionInfo.GetVersionInfo(typeof(ServiceWindow).Assembly.Location).ProductVersion;
+            var productVersion = FileVersionInfo.GetVersionInfo(typeof(ServiceWindow).Assembly.Location).ProductVersion;
 
             if (version.Build != 0)
             {
-                this.Title += $" ({assemblyVersion})";
+                this.Title += $" ({productVersion})";
             }
         }
 
