@@ -103,7 +103,7 @@ namespace CYVANO.Converter
                     {
                         case FileType.Csv:
                             {
-                                var csvProcessor = new CvsFileProcessor(item.Open(), enc, item.Name, separator);
+                                var csvProcessor = new CsvFileProcessor(item.Open(), enc, item.Name, separator);
                                 archive.Files.Add(csvProcessor.Process(archive.Action));
                                 break;
                             }

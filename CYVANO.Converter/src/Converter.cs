@@ -119,7 +119,7 @@ namespace CYVANO.Converter
 
           if (archiveBulk.InnerFileType == FileType.CSV)
           {
-            CvsFileProcessor csvFile = new CvsFileProcessor(entr.Open(), enc, entr.Name, delim);
+            CsvFileProcessor csvFile = new CsvFileProcessor(entr.Open(), enc, entr.Name, delim);
             archiveBulk.Files.Add(csvFile.Process(archiveBulk.Action));
           }
         }

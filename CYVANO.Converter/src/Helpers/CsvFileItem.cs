@@ -4,7 +4,7 @@ using System;
 namespace CYVANO.Converter.Helpers
 {
   /// <summary>
-  /// One parsed delimited file. When built by CvsFileProcessor, Data[0] is the file's first line
+  /// One parsed delimited file. When built by CsvFileProcessor, Data[0] is the file's first line
   /// and every row is ColumnCount wide.
   /// </summary>
   public class CsvFileItem : IDataItem

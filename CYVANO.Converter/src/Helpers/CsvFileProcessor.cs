@@ -10,13 +10,13 @@ namespace CYVANO.Converter.Helpers
   /// <summary>
   /// Преобразует CVS или сырой текст с определенными разделителями в массив массивов.
   /// </summary>
-  public class CvsFileProcessor
+  public class CsvFileProcessor
   {
     private TextFieldParser textFieldParser;
     private string separator;
     private CsvFileItem fileItem;
 
-    public CvsFileProcessor(Stream Buffer, Encoding Enc, string FileName, string Separator)
+    public CsvFileProcessor(Stream Buffer, Encoding Enc, string FileName, string Separator)
     {
       fileItem = new CsvFileItem();
       // The entry stream is read with the encoding chosen from the archive name.

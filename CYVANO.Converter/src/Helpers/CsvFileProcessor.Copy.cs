@@ -10,17 +10,17 @@ namespace CYVANO.Converter.Helpers
     /// <summary>
     /// Представляет класс для чтения файла в формате csv. 
     /// </summary>
-    public class CvsFileProcessor
+    public class CsvFileProcessor
     {
         TextFieldParser textFieldParser;
         string separator;
         CsvFileItem fileItem;
 
         /// <summary>
-        /// Инициализирует новый экземпляр класса <see cref="CvsFileProcessor"/>.
+        /// Инициализирует новый экземпляр класса <see cref="CsvFileProcessor"/>.
         /// </summary>
         /// <param name="Buffer">Буфер</param>
-        public CvsFileProcessor(Stream Buffer, Encoding Enc, string FileName, string Separator)
+        public CsvFileProcessor(Stream Buffer, Encoding Enc, string FileName, string Separator)
         {
             fileItem = new CsvFileItem();
             textFieldParser = new TextFieldParser(Buffer, Enc);
