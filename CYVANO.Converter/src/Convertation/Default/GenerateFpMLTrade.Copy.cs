@@ -166,7 +166,7 @@ namespace CYVANO.Converter.Convertation.Default
             string Party2IDMsgBrok = "";
             string Party1MsgId = "";
             string Party2MsgId = "";
-            string ProductName = "";
+            string ExecutionDateTime = "";
             string MasterAgreementId = "";
             string MandatorilyClearable = "";
             string TradeSettlementType = "";
@@ -246,7 +246,7 @@ namespace CYVANO.Converter.Convertation.Default
 
             if (HeaderRow[8] == "#6")
             {
-                ProductName = ValuesRow[8].Normalize();
+                ExecutionDateTime = ValuesRow[8].Normalize();
             }
             else
             {
@@ -300,7 +300,7 @@ namespace CYVANO.Converter.Convertation.Default
             PartyTradeInformation Party1TradeInformation = GetPartyTradeInformation(TableName, HeaderRow, ValuesRow, "1");
             PartyTradeInformation Party2TradeInformation = GetPartyTradeInformation(TableName, HeaderRow, ValuesRow, "2");
 
-            string clientCollType = "";
+            string affiliationAttr = "";
             // Amendments insert #21 and #22 at columns 33-34, which pushes #23 to 35. Otherwise
             // #23 sits at 33.
             if (messageAction == MessageAction.Amendment)
@@ -323,7 +323,7 @@ namespace CYVANO.Converter.Convertation.Default
 
                 if (HeaderRow[35] == "#23")
                 {
-                    clientCollType = ValuesRow[35].Normalize().ToUpper();
+                    affiliationAttr = ValuesRow[35].Normalize().ToUpper();
                 }
                 else
                 {
@@ -334,7 +334,7 @@ namespace CYVANO.Converter.Convertation.Default
             {
                 if (HeaderRow[33] == "#23")
                 {
-                    clientCollType = ValuesRow[33].Normalize().ToUpper();
+                    affiliationAttr = ValuesRow[33].Normalize().ToUpper();
                 }
                 else
                 {
@@ -379,10 +379,10 @@ namespace CYVANO.Converter.Convertation.Default
                 tradeHeaderElement.Add(PartyTradeIdentifier(Party2Id, Party2MsgId, "REP"));
             }
 
-            tradeHeaderElement.Add(PartyTradeInformationTradeRepository(ProductName, MandatorilyClearable, TradeSettlementType, TradeSettlementMethod));
+            tradeHeaderElement.Add(PartyTradeInformationTradeRepository(ExecutionDateTime, MandatorilyClearable, TradeSettlementType, TradeSettlementMethod));
             // Each party's trade information also carries the other party's id.
-            tradeHeaderElement.Add(PartyTradeInformationParty(Party1Id, Party1TradeInformation, clientCollType, Party2Id));
-            tradeHeaderElement.Add(PartyTradeInformationParty(Party2Id, Party2TradeInformation, clientCollType, Party1Id));
+            tradeHeaderElement.Add(PartyTradeInformationParty(Party1Id, Party1TradeInformation, affiliationAttr, Party2Id));
+            tradeHeaderElement.Add(PartyTradeInformationParty(Party2Id, Party2TradeInformation, affiliationAttr, Party1Id));
 
             // Out parameters must be assigned on every path, so they start empty and are filled
             // only when a client code is present.

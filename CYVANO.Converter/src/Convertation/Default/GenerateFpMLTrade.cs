@@ -151,15 +151,15 @@ namespace CYVANO.Converter.Convertation.Default
             string partyTradeId = string.Empty;
             string partyTradeId_TreatAs = string.Empty;
             string party1 = "";
-            string party1Code = "";
+            string party1IdType = "";
             string party2 = "";
-            string party2Code = "";
+            string party2IdType = "";
             string transactionId = "";
             string executionDateTime = "";
             string mandatorilyClearable = "";
             string repositoryTradeId = "";
             string agreementId = "";
-            string executionDateTimeType = "";
+            string affiliationAttr = "";
 
             string settlementType = string.Empty,
                 settlementMethod = string.Empty;
@@ -168,9 +168,9 @@ namespace CYVANO.Converter.Convertation.Default
             // the row. Both arrays need at least 34 cells, or 36 for amendments, or indexing
             // throws.
             if (HeaderRow[0] == "#1") party1 = ValuesRow[0].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.",TableName));
-            if (HeaderRow[1] == "#1_1") party1Code = ValuesRow[1].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
+            if (HeaderRow[1] == "#1_1") party1IdType = ValuesRow[1].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             if (HeaderRow[2] == "#2") party2 = ValuesRow[2].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
-            if (HeaderRow[3] == "#2_1") party2Code = ValuesRow[3].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
+            if (HeaderRow[3] == "#2_1") party2IdType = ValuesRow[3].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             if (HeaderRow[4] == "#3") repositoryTradeId = ValuesRow[4].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             if (HeaderRow[5] == "#3_1") transactionId = ValuesRow[5].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             if (HeaderRow[6] == "#4") partyTradeId = ValuesRow[6].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
@@ -198,12 +198,12 @@ namespace CYVANO.Converter.Convertation.Default
                 if (HeaderRow[34] == "#22") effectiveDate = ValuesRow[34].Normalize();
 
                 // Upper-cased so the case of the cell text does not matter.
-                if (HeaderRow[35] == "#23") executionDateTimeType = ValuesRow[35].Normalize().ToUpper();
+                if (HeaderRow[35] == "#23") affiliationAttr = ValuesRow[35].Normalize().ToUpper();
                 else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             }
             else
             {
-                if (HeaderRow[33] == "#23") executionDateTimeType = ValuesRow[33].Normalize().ToUpper();
+                if (HeaderRow[33] == "#23") affiliationAttr = ValuesRow[33].Normalize().ToUpper();
                 else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             }
 
@@ -235,13 +235,13 @@ namespace CYVANO.Converter.Convertation.Default
             }
             tradeHeader.Add(PartyTradeInformationTradeRepository(executionDateTime, mandatorilyClearable, settlementType, settlementMethod));
             // Each party's block receives the other party's id as its last argument.
-            tradeHeader.Add(PartyTradeInformationParty(party1, party1TradeInformation, executionDateTimeType, party2));
-            tradeHeader.Add(PartyTradeInformationParty(party2, party2TradeInformation, executionDateTimeType, party1));
+            tradeHeader.Add(PartyTradeInformationParty(party1, party1TradeInformation, affiliationAttr, party2));
+            tradeHeader.Add(PartyTradeInformationParty(party2, party2TradeInformation, affiliationAttr, party1));
 
             Party1Id = party1;
-            Party1IdType = party1Code;
+            Party1IdType = party1IdType;
             Party2Id = party2;
-            Party2IdType = party2Code;
+            Party2IdType = party2IdType;
             Party1ClientId = "";
             Party1ClientCountry = "";
             Party1ClientIdType = "";
