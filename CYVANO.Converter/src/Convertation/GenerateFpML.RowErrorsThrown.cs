@@ -321,7 +321,7 @@ namespace CYVANO.Converter.Convertation
 
         public PartyTradeInformation(string ClearedDate, string TimestampInClearingPool, string TimestampInPortfolio,
             string TimestampOutPortfolio, string CollateralizationType, string CollateralPortfolio, 
-            string ClientCode, string ClientType, string СlientCountryCode, string СlientCodeType)
+            string ClientCode, string ClientType, string ClientCountryCode, string ClientCodeType)
         {
             clearedDate = ClearedDate;
             timestampInClearingPool = TimestampInClearingPool;
@@ -331,8 +331,8 @@ namespace CYVANO.Converter.Convertation
             collateralPortfolio = CollateralPortfolio;
             clientCode = ClientCode;
             clientType = ClientType;
-            clientCountryCode = СlientCountryCode;
-            clientCodeType = СlientCodeType;
+            clientCountryCode = ClientCountryCode;
+            clientCodeType = ClientCodeType;
         }
     }
 }

@@ -346,8 +346,8 @@ namespace CYVANO.Converter.Convertation
             string CollateralPortfolio,
             string ClientCode,
             string ClientType,
-            string СlientCountryCode,
-            string СlientCodeType)
+            string ClientCountryCode,
+            string ClientCodeType)
         { 
             clearedDate = ClearedDate;
             timestampInClearingPool = TimestampInClearingPool;         
@@ -357,8 +357,8 @@ namespace CYVANO.Converter.Convertation
             collateralPortfolio = CollateralPortfolio;          
             clientCode = ClientCode;         
             clientType = ClientType;              
-            clientCountryCode = СlientCountryCode;  
-            clientCodeType = СlientCodeType;             
+            clientCountryCode = ClientCountryCode;  
+            clientCodeType = ClientCodeType;             
         }
     }
 
