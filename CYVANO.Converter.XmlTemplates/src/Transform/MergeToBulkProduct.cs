@@ -185,9 +185,7 @@ namespace CYVANO.Converter.XmlTemplates.Transform
         {
             string selfBrokerPartyRef = doc.Document.XPathSelectElement(string.Format("//fpml:partyTradeInformation[./fpml:partyReference/@href!='SPB01' and ./fpml:partyReference/@href!='{0}']/fpml:partyReference", senderCode), namespaceManager)?.Attribute("href").Value;
 
-            var party = doc.Document.XPathSelectElement(string.Format("//fpml:party[@id!='SPB01' and @id!='{0}' and @id!='{1}']", senderCode, selfBrokerPartyRef), namespaceManager);
-
-            return party;
+            return doc.Document.XPathSelectElement(string.Format("//fpml:party[@id!='SPB01' and @id!='{0}' and @id!='{1}']", senderCode, selfBrokerPartyRef), namespaceManager);
         }
 
         /// <summary>

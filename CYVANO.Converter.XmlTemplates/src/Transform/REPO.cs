@@ -61,8 +61,7 @@ namespace CYVANO.Converter.XmlTemplates.Transform
             // reach the XML; any newline inside text values is lost as well. XDocument.Parse
             // throws if the template emits malformed XML.
             var text = repo.TransformText().Replace("\r", "").Replace("\n", "");
-            XDocument outputXml = XDocument.Parse(text);
-            return outputXml;
+            return XDocument.Parse(text);
         }
 
         private static XDocument OPENMExcelToXml(string sender, bool isCorrection, bool isAmendment, int excelRowId, Row excelTradePart1Row, Row excelTradePart2Row)
@@ -78,8 +77,7 @@ namespace CYVANO.Converter.XmlTemplates.Transform
 
             repo.Initialize();
             var text = repo.TransformText().Replace("\r", "").Replace("\n", "");
-            XDocument outputXml = XDocument.Parse(text);
-            return outputXml;
+            return XDocument.Parse(text);
         }
 
         private static XDocument CITFSExcelToXml(string sender, bool isCorrection, bool isAmendment, int excelRowId, Row excelTradePart1Row, Row excelTradePart2Row)
@@ -95,8 +93,7 @@ namespace CYVANO.Converter.XmlTemplates.Transform
 
             repo.Initialize();
             var text = repo.TransformText().Replace("\r", "").Replace("\n", "");
-            XDocument outputXml = XDocument.Parse(text);
-            return outputXml;
+            return XDocument.Parse(text);
         }
         /// <summary>
         /// Only owners with custom templates can pair legs; any other owner always yields false.

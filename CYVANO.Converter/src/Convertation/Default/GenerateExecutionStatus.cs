@@ -84,14 +84,12 @@ namespace CYVANO.Converter.Convertation.Default
                 statusDate = date.ToString("yyyy-MM-dd");
             }
 
-            XElement[] eStatus = 
+            return new XElement[]
             {
                                 new XElement(rtsrep + "tradeId", tradeId),
                                 new XElement(rtsrep + "statusDate", statusDate),
                                 new XElement(rtsrep + "tradeObligationStatus", tradeObligationStatus)
                         };
-
-            return eStatus;
         }
     }
 }

@@ -93,7 +93,7 @@ namespace CYVANO.Converter.Convertation.Default
             // onBehalfOf serves as both the href and the party id, so the reference resolves to
             // the party element in the same message. Values are written after Unicode
             // normalization only, without date or number reformatting.
-            XElement [] fValue =
+            return new XElement[]
             {
                                     new XElement(fpml + "onBehalfOf",
                                         new XElement(fpml + "partyReference", new XAttribute("href", onBehalfOf))),
@@ -109,8 +109,6 @@ namespace CYVANO.Converter.Convertation.Default
                                         new XElement(fpml + "partyId", onBehalfOf),
                                         new XElement(fpml + "partyName", onBehalfOf))
                             };
-
-            return fValue;
         }
     }
 }

@@ -61,14 +61,12 @@ namespace CYVANO.Converter.Convertation.Product
 
         public XElement GenerateNearLeg()
         {
-            XElement result = GenerateLeg("nearLeg", nearLeg);
-            return result;
+            return GenerateLeg("nearLeg", nearLeg);
         }
 
         public XElement GenerateFarLeg()
         {
-            XElement result = GenerateLeg("farLeg", farLeg);
-            return result;
+            return GenerateLeg("farLeg", farLeg);
         }
 
         /// <summary>
