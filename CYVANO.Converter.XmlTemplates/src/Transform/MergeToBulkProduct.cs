@@ -66,8 +66,8 @@ namespace CYVANO.Converter.XmlTemplates.Transform
                     bulkProd = new XElement(rtsrep + "bulkProduct");
                     // The first element after tradeHeader is taken as the product; it is removed
                     // here and re-added inside the first productItem.
-                    var swift = docRes.Document.XPathSelectElement(string.Format("//fpml:tradeHeader/following-sibling::*[1]"), namespaceManager);
-                    swift.Remove();
+                    var product = docRes.Document.XPathSelectElement(string.Format("//fpml:tradeHeader/following-sibling::*[1]"), namespaceManager);
+                    product.Remove();
 
                     prodItem = GetProductItem(docs[c], partyItem, namespaceManager, senderCode);
                     bulkProd.Add(prodItem);
@@ -157,13 +157,13 @@ namespace CYVANO.Converter.XmlTemplates.Transform
                 prodItem.Add(new XElement(rtsrep + "uti", uti.Value));
             }
 
-            var swift = doc.Document.XPathSelectElement("//fpml:tradeHeader/following-sibling::*[1]", namespaceManager);
+            var product = doc.Document.XPathSelectElement("//fpml:tradeHeader/following-sibling::*[1]", namespaceManager);
 
             // Inside the product, references to the sender are pointed at the related party, so
             // each product names its own counterparty role.
             if (relatedPartyRef != "")
             {
-                var children = swift.XPathSelectElements(string.Format(".//*[@href='{0}']", senderCode), namespaceManager);
+                var children = product.XPathSelectElements(string.Format(".//*[@href='{0}']", senderCode), namespaceManager);
 
                 foreach (var item in children)
                 {
@@ -172,7 +172,7 @@ namespace CYVANO.Converter.XmlTemplates.Transform
             }
 
 
-            prodItem.Add(swift);
+            prodItem.Add(product);
 
             return prodItem;
 
