@@ -118,7 +118,7 @@ namespace CYVANO.Converter.Convertation
         /// "REP" id type, no partyIdScheme is written and country and organization type are
         /// ignored. An organization type without a country is dropped.
         /// </summary>
-        protected static XElement GetParty(string partyCode, string partyIdType, string partyId = "", string partyCountry = "", string orgnizationType = "")
+        protected static XElement GetParty(string partyCode, string partyIdType, string partyId = "", string partyCountry = "", string organizationType = "")
         {
             string partyRef = partyCode;
             if (partyId != "")
@@ -132,12 +132,12 @@ namespace CYVANO.Converter.Convertation
             }
             else
             {
-                if (!string.IsNullOrEmpty(partyCountry) && !string.IsNullOrEmpty(orgnizationType))
+                if (!string.IsNullOrEmpty(partyCountry) && !string.IsNullOrEmpty(organizationType))
                 {
                     return new XElement(fpml + "party", new XAttribute("id", partyRef),
                         new XElement(fpml + "partyId", partyCode, new XAttribute("partyIdScheme", partyIdType)), 
                         new XElement(fpml + "partyName", partyCode),
-                        new XElement(fpml + "country", partyCountry), new XElement(fpml + "organizationType", orgnizationType));
+                        new XElement(fpml + "country", partyCountry), new XElement(fpml + "organizationType", organizationType));
                 }
                 else if (!string.IsNullOrEmpty(partyCountry))
                 {

@@ -108,7 +108,7 @@ namespace CYVANO.Converter.Convertation
         /// <summary>
         /// Генерация тега party 
         /// </summary>
-        protected static XElement GetParty(string partyCode, string partyIdType, string partyId = "", string partyCountry = "", string orgnizationType = "")
+        protected static XElement GetParty(string partyCode, string partyIdType, string partyId = "", string partyCountry = "", string organizationType = "")
         {
             // partyId only replaces the id attribute, and the partyId element text is always
             // partyCode.
@@ -125,7 +125,7 @@ namespace CYVANO.Converter.Convertation
                      new XElement(fpml + "partyId", partyCode),
                      new XElement(fpml + "partyName", partyCode));
             }
-            else if (!string.IsNullOrEmpty(partyCountry) && !string.IsNullOrEmpty(orgnizationType))
+            else if (!string.IsNullOrEmpty(partyCountry) && !string.IsNullOrEmpty(organizationType))
             {
                 // client
                 return new XElement(fpml + "party",
@@ -133,7 +133,7 @@ namespace CYVANO.Converter.Convertation
                     new XElement(fpml + "partyId", new XAttribute("partyIdScheme", partyIdType), partyCode),
                     new XElement(fpml + "partyName", partyCode),
                     new XElement(fpml + "country", partyCountry),
-                    new XElement(fpml + "organizationType", orgnizationType));
+                    new XElement(fpml + "organizationType", organizationType));
             }
             else if(!string.IsNullOrEmpty(partyCountry))
             {

@@ -56,7 +56,7 @@ namespace CYVANO.Converter.Helpers
             for (colNumber = sheet.Cells.FirstColIndex; colNumber <= sheet.Cells.LastColIndex; colNumber++)
             {
                 // Slots before FirstColIndex stay null in the header row.
-                data[0][colNumber] = ExcelColumsHeaders.ColIndexToColLetter[colNumber];
+                data[0][colNumber] = ExcelColumnHeaders.ColIndexToColLetter[colNumber];
             }
 
 

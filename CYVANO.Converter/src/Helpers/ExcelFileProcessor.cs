@@ -43,7 +43,7 @@ namespace CYVANO.Converter.Helpers
 
       for (j = sheet.Cells.FirstColIndex; j <= sheet.Cells.LastColIndex; j++)
       {
-        result[0][j] = ExcelColumsHeaders.ColIndexToColLetter[j];
+        result[0][j] = ExcelColumnHeaders.ColIndexToColLetter[j];
       }
 
       // The sheet's first row is skipped, because the letter header takes its place. Every later

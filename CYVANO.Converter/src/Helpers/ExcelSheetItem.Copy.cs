@@ -33,11 +33,11 @@ namespace CYVANO.Converter.Helpers
         /// Finds the column whose header (row 0) equals the letter and returns that cell. It
         /// returns "" when no header matches. rowIndex must be a valid row.
         /// </summary>
-        public string GetCellValue(string colunmLetter, int rowIndex)
+        public string GetCellValue(string columnLetter, int rowIndex)
         {
             for (int i = 0; i < this.ColumnCount; i++)
             {
-                if (Data[0][i] == colunmLetter)
+                if (Data[0][i] == columnLetter)
                 {
                     return Data[rowIndex][i];
                 }

@@ -33,11 +33,11 @@ namespace CYVANO.Converter.Helpers
     /// Scans header row 0 for the letter and returns an empty string when it is not found. rowIndex
     /// counts that header as row 0.
     /// </summary>
-    public string GetCellValue(string colunmLetter, int rowIndex)
+    public string GetCellValue(string columnLetter, int rowIndex)
     {
       for (int i = 0;  i < ColumnCount; i++)
       {
-        if (Data[0][i] == colunmLetter)
+        if (Data[0][i] == columnLetter)
         {
           return Data[rowIndex][i];
         }

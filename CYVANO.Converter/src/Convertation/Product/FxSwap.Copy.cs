@@ -24,7 +24,7 @@ namespace CYVANO.Converter.Convertation.Product
         public string CounterpartyCode { get; set; }
         public string CounterpartyCodeType { get; set; }
         public string CounterpartyCountry { get; set; }
-        public string CounterpartyOrgnizationType { get; set; }
+        public string CounterpartyOrganizationType { get; set; }
         public string PartyClientId { get; set; }
         public string PartyClientIdType { get; set; }
         public string PartyClient { get; set; }

@@ -24,7 +24,7 @@ namespace CYVANO.Converter.Convertation.Product
         string CounterpartyCode { get; }
         string CounterpartyCodeType { get; }
         string CounterpartyCountry { get; }
-        string CounterpartyOrgnizationType { get; }
+        string CounterpartyOrganizationType { get; }
         string PartyClientIdType { get; }
         string PartyClientId { get; }
         string PartyClient { get; }

@@ -51,7 +51,7 @@ namespace CYVANO.Converter.Convertation.Product
         public string CounterpartyCode { get; set; }
         public string CounterpartyCodeType { get; set; }
         public string CounterpartyCountry { get; set; }
-        public string CounterpartyOrgnizationType { get; set; }
+        public string CounterpartyOrganizationType { get; set; }
         public string EffectiveDate { get; set; }
         public string ExecutionDateTime { get; set; }
         public string MandatorilyClearable { get; set; }
@@ -119,8 +119,8 @@ namespace CYVANO.Converter.Convertation.Product
         /// </summary>
         public XElement GenerateCollateralInstrument()
         {
-            return new XElement(fpml + Collateral.Type, new XAttribute("id", Collateral.InstrumnetId),
-                new XElement(fpml + "instrumentId", new XAttribute("instrumentIdScheme", ""), Collateral.InstrumnetId)
+            return new XElement(fpml + Collateral.Type, new XAttribute("id", Collateral.InstrumentId),
+                new XElement(fpml + "instrumentId", new XAttribute("instrumentIdScheme", ""), Collateral.InstrumentId)
                 );
         }
         private XElement GenerateCollateral()
@@ -137,7 +137,7 @@ namespace CYVANO.Converter.Convertation.Product
                 collateral.Add(new XElement(fpmlext + "numberOfUnits", Collateral.NumberOfUnits));
                 collateral.Add(new XElement(fpmlext + "unitPrice", new XElement(fpml + "currency", Collateral.UnitPriceCurrency), new XElement(fpml + "amount", Collateral.UnitPrice)));
             }
-            collateral.Add(new XElement(fpmlext + "assetReference", new XAttribute("href", Collateral.InstrumnetId)));
+            collateral.Add(new XElement(fpmlext + "assetReference", new XAttribute("href", Collateral.InstrumentId)));
             return collateral;
         }
 
@@ -158,7 +158,7 @@ namespace CYVANO.Converter.Convertation.Product
     public class RepoCollateral
     {
         public string Type { get; set; }
-        public string InstrumnetId { get; set; }
+        public string InstrumentId { get; set; }
         public string NominalAmount { get; set; }
         public string NominalAmountCurrency { get; set; }
         public string NumberOfUnits { get; set; }

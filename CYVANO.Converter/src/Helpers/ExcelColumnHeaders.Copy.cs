@@ -7,7 +7,7 @@ namespace CYVANO.Converter.Helpers
     /// Maps a zero-based column index to its letter name, from 0 = "A" through 94 = "CQ". Looking
     /// up an index past 94 throws KeyNotFoundException.
     /// </summary>
-    public static class ExcelColumsHeaders
+    public static class ExcelColumnHeaders
     {
        private static Dictionary<int, string> colIndexToColLetter = null;
        private static bool isInit = false;

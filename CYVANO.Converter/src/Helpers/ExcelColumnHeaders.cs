@@ -6,7 +6,7 @@ namespace CYVANO.Converter.Helpers
   /// Maps a zero-based column index to its Excel letter name. It covers 0..94 (A..CQ), so 95
   /// columns. A higher index makes the indexer throw KeyNotFoundException.
   /// </summary>
-  public static class ExcelColumsHeaders
+  public static class ExcelColumnHeaders
   {
     #region Вычисление соответствия индексов буквам EXCEL
     /// <summary>
