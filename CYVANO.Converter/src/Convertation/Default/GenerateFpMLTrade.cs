@@ -148,8 +148,8 @@ namespace CYVANO.Converter.Convertation.Default
         /// </summary>
         private XElement GenerateTradeHeader(string TableName, string[] HeaderRow, string[] ValuesRow, XElement Documentation, out string Party1Id, out string Party1IdType, out string Party2Id, out string Party2IdType, out string Party1ClientId, out string Party1ClientIdType, out string Party1ClientCountry, out string Party2ClientId, out string Party2ClientIdType, out string Party2ClientCountry)
         {
-            string partyTradeId = string.Empty;
-            string partyTradeId_TreatAs = string.Empty;
+            string party1TradeId = string.Empty;
+            string party2TradeId = string.Empty;
             string party1 = "";
             string party1IdType = "";
             string party2 = "";
@@ -173,8 +173,8 @@ namespace CYVANO.Converter.Convertation.Default
             if (HeaderRow[3] == "#2_1") party2IdType = ValuesRow[3].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             if (HeaderRow[4] == "#3") repositoryTradeId = ValuesRow[4].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             if (HeaderRow[5] == "#3_1") transactionId = ValuesRow[5].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
-            if (HeaderRow[6] == "#4") partyTradeId = ValuesRow[6].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
-            if (HeaderRow[7] == "#5") partyTradeId_TreatAs = ValuesRow[7].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
+            if (HeaderRow[6] == "#4") party1TradeId = ValuesRow[6].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
+            if (HeaderRow[7] == "#5") party2TradeId = ValuesRow[7].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             if (HeaderRow[8] == "#6") executionDateTime = ValuesRow[8].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             if (HeaderRow[9] == "#7") agreementId = ValuesRow[9].Normalize(); else throw new Exception(string.Format("Ошибка конвертации! Некорректно заполнен заголовок таблицы {0}.", TableName));
             // An empty #8 leaves the flag empty; "1" gives "true" and any other text gives
@@ -210,8 +210,8 @@ namespace CYVANO.Converter.Convertation.Default
             // Если значение RepositoryTradeId пустое (новое поручение на сделку), значит генерируем флаг 'NONREF'
             if(repositoryTradeId == "") repositoryTradeId = "NONREF";
             // Empty party trade ids are sent as NONREF, like the repository id.
-            if (partyTradeId == "") partyTradeId = "NONREF";
-            if (partyTradeId_TreatAs == "") partyTradeId_TreatAs = "NONREF";
+            if (party1TradeId == "") party1TradeId = "NONREF";
+            if (party2TradeId == "") party2TradeId = "NONREF";
 
             // masterAgreementId is always written, even when the cell is empty.
             Documentation.Add(new XElement(Namespaces.fpml + "masterAgreement",
@@ -225,13 +225,13 @@ namespace CYVANO.Converter.Convertation.Default
             tradeHeader.Add(PartyTradeIdentifier("SPB01", transactionId, "UTI"));
             if (agreementId == "NONREF")
             {
-                tradeHeader.Add(PartyTradeIdentifier(party1, partyTradeId, "UTI"));
-                tradeHeader.Add(PartyTradeIdentifier(party2, partyTradeId_TreatAs, "UTI"));
+                tradeHeader.Add(PartyTradeIdentifier(party1, party1TradeId, "UTI"));
+                tradeHeader.Add(PartyTradeIdentifier(party2, party2TradeId, "UTI"));
             }
             else
             {
-                tradeHeader.Add(PartyTradeIdentifier(party1, partyTradeId, "REP"));
-                tradeHeader.Add(PartyTradeIdentifier(party2, partyTradeId_TreatAs, "REP"));
+                tradeHeader.Add(PartyTradeIdentifier(party1, party1TradeId, "REP"));
+                tradeHeader.Add(PartyTradeIdentifier(party2, party2TradeId, "REP"));
             }
             tradeHeader.Add(PartyTradeInformationTradeRepository(executionDateTime, mandatorilyClearable, settlementType, settlementMethod));
             // Each party's block receives the other party's id as its last argument.
