@@ -4,7 +4,7 @@ namespace CYVANO.Converter
   using System.IO;
   using System.Xml.Linq;
 
-  // The workbook path of Converter, out of the build: it needs ExcelLibrary and the templates of 006.
+  // The workbook path of Converter, out of the build: it needs ExcelLibrary and the templates of CYVANO.Converter.XmlTemplates.
   public partial class Converter
   {
     /// <summary>

@@ -16,7 +16,7 @@ namespace CYVANO.Forms.Tests
 {
     /// <summary>
     /// The forms server started as ServiceWindow starts it, in a temporary folder: both databases
-    /// created and upgraded by 009's commands, the draft list loaded, then
+    /// created and upgraded by CYVANO.Gateway.Data.Manage's commands, the draft list loaded, then
     /// new SelfHostRunner(port, messagesDb, drafts).Start(). Stands in for the window, with a
     /// dispatcher running on its own thread.
     /// </summary>

@@ -18,7 +18,7 @@ namespace CYVANO.Gateway.ServiceTests
 {
     /// <summary>
     /// The Service as ServiceWindow runs it, against the repository server stand-in started by each
-    /// test on its own port, on databases made by 009's commands.
+    /// test on its own port, on databases made by CYVANO.Gateway.Data.Manage's commands.
     /// </summary>
     public class ServiceTests
     {

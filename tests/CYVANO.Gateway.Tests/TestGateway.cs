@@ -14,7 +14,7 @@ namespace CYVANO.Gateway.Tests
 {
     /// <summary>
     /// Start-up as ServiceWindow.Initiator does it, in a temporary folder: both databases created
-    /// and upgraded by 009's commands and the settings loaded; stands in for the window, with a
+    /// and upgraded by CYVANO.Gateway.Data.Manage's commands and the settings loaded; stands in for the window, with a
     /// dispatcher running on its own thread.
     /// </summary>
     public sealed class TestGateway : IServiceWindow, IDisposable
